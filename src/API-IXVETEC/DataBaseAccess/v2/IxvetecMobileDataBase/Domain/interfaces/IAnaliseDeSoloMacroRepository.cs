@@ -1,0 +1,13 @@
+using Domain.ControleAgricola;
+
+namespace Domain.interfaces
+{
+    public interface IAnaliseDeSoloMacroRepository
+    {
+        AnaliseDeSoloMacroBO ConsultaAnalise(int idAnalise);
+
+        void SalvaAnalise(AnaliseDeSoloMacroBO analise);
+
+        void ExcluiAnalise(int idAnalise);
+    }
+}

@@ -1,0 +1,14 @@
+using Domain.ControleAgricola;
+using System.Collections.Generic;
+
+namespace Domain.interfaces
+{
+    public interface IApontamentoDeMaoDeObraRepository
+    {
+        ApontamentoDeMaoDeObraBO ConsultaApontamento(int idApontamento);
+
+        void SalvaApontamento(ApontamentoDeMaoDeObraBO apontamento);
+
+        void ExcluiApontamentos(IEnumerable<int> idsApontamentos);
+    }
+}

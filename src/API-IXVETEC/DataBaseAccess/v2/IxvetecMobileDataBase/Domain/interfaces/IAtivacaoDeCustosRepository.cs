@@ -1,0 +1,16 @@
+using Domain.ContabilidadeGerencial;
+using System.Collections.Generic;
+
+namespace Domain.interfaces
+{
+    public interface IAtivacaoDeCustosRepository
+    {
+        List<AtivacaoDeCustosBO> ListaAtivacoes(int idAnoAgricola, int idCultura);
+
+        List<AtivacaoDeCustosBO> ListaAtivacoes(IEnumerable<int> idsAtivacoes);
+
+        void SalvaAtivacao(AtivacaoDeCustosBO ativacao);
+
+        void ExcluiAtivacoes(IEnumerable<AtivacaoDeCustosBO> ativacoes);
+    }
+}

@@ -1,0 +1,14 @@
+using Domain.ContabilidadeGerencial;
+using System.Collections.Generic;
+
+namespace Domain.interfaces
+{
+    public interface IAutorizacaoDeLancamentoForaDoPrazoRepository
+    {
+        List<AutorizacaoDeLancamentoForaDoPrazoBO> ListaAutorizacoesVigentes(int idUsuario);
+
+        List<AutorizacaoDeLancamentoForaDoPrazoBO> ListaAutorizacoesIdentificadas(IEnumerable<string> uidsAutorizacoes);
+
+        void Salva(AutorizacaoDeLancamentoForaDoPrazoBO autorizacao);
+    }
+}

@@ -1,0 +1,11 @@
+using Domain.Financeiro;
+
+namespace Domain.interfaces
+{
+    public interface IBancoRepository
+    {
+        void CriaPool();
+
+        BancoBO Consulta(int idBanco);
+    }
+}

@@ -1,0 +1,18 @@
+using Domain.Financeiro;
+using System.Collections.Generic;
+
+namespace Domain.interfaces
+{
+    public interface IChequeRepository
+    {
+        List<int> ListaNumeros(int idContaCorrente);
+
+        List<ChequeBO> Lista(int idContaCorrente, int numeroInicial, int quantidade);
+
+        ChequeBO Consulta(int idCheque);
+
+        void Salva(ChequeBO cheque);
+
+        void Salva(IEnumerable<ChequeBO> cheques);
+    }
+}

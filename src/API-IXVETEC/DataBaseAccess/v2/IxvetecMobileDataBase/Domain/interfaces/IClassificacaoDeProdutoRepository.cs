@@ -1,0 +1,18 @@
+using Domain.Graos;
+using System.Collections.Generic;
+
+namespace Domain.interfaces
+{
+    public interface IClassificacaoDeProdutoRepository
+    {
+        List<ClassificacaoDeProdutoBO> Lista(IEnumerable<int> idsClassificacoes);
+
+        List<ClassificacaoDeProdutoBO> ListaClassificacoesDaPesagem(int idPesagem);
+
+        ClassificacaoDeProdutoBO Consulta(int idClassificacao);
+
+        void Salva(ClassificacaoDeProdutoBO classificacao);
+
+        void Exclui(IEnumerable<int> idsClassificacoes);
+    }
+}

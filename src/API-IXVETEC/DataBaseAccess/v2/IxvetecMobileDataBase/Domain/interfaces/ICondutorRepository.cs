@@ -1,0 +1,18 @@
+using Domain.Vendas;
+using System.Collections.Generic;
+
+namespace Domain.interfaces
+{
+    public interface ICondutorRepository
+    {
+        List<CondutorBO> ListaCondutores();
+
+        CondutorBO ConsultaCondutor(int idCondutor);
+
+        void SalvaCondutor(CondutorBO condutor);
+
+        void ExcluiCondutor(int idCondutor);
+
+        void ExcluiCondutores(IEnumerable<int> idsCondutores);
+    }
+}

@@ -1,0 +1,26 @@
+using Domain.IRPF;
+using System.Collections.Generic;
+
+namespace Domain.interfaces
+{
+    public interface IContaIRPFRepository
+    {
+        List<ContaIRPFBO> ListaContas();
+
+        ContaIRPFBO ConsultaConta(int idConta);
+
+        ContaIRPFBO ConsultaContaSemUsarCache(int idConta);
+
+        ContaIRPFBO ConsultaContaParametrizada(string nomeDoParametro);
+
+        int ConsultaMaiorGrau();
+
+        int ConsultaMaiorCodigoReduzido();
+
+        void Salva(ContaIRPFBO conta);
+
+        void Salva(IEnumerable<ContaIRPFBO> contas);
+
+        void Exclui(int idConta);
+    }
+}

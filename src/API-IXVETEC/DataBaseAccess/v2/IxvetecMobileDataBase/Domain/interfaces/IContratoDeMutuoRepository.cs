@@ -1,0 +1,10 @@
+using Domain.Financeiro;
+
+namespace Domain.interfaces
+{
+    public interface IContratoDeMutuoRepository
+    {
+        ContratoDeMutuoBO ConsultaContrato(int idCedente, int idFavorecido);
+
+    }
+}

@@ -1,0 +1,11 @@
+using Domain.Servicos;
+
+namespace Domain.interfaces
+{
+    public interface IControleNotasFiscaisRepository
+    {
+        ControleNotasFiscaisBO Consulta(int idEmpresa, string tipoDeNota, string serie);
+
+        void Salva(ControleNotasFiscaisBO controle);
+    }
+}

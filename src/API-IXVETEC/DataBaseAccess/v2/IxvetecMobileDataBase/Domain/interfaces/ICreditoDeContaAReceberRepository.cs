@@ -1,0 +1,15 @@
+using DataTransfer.DTO;
+using System.Collections.Generic;
+
+namespace Domain.interfaces
+{
+    public interface ICreditoDeContaAReceberRepository
+    {
+        void CarregaPool();
+
+        List<CreditoDeContaAReceberDTO> ListaCreditosDeContasAReceber(IEnumerable<int> idsContasAReceber);
+
+        List<CreditoDeContaAReceberDTO> ListaCreditosDeContaAReceber(int idContaAReceber);
+
+    }
+}

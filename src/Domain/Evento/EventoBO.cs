@@ -1,0 +1,157 @@
+using System;
+namespace Domain.Evento {
+    public class EventoBO : BasicBO {
+        private int _Id;
+        public override int Id {
+            get {
+                return this._Id;
+            }
+
+            set {
+                EventoBO self = this;
+                if ((this._Id == value)) {
+                    return;
+                }
+
+                this._Id = value;
+                self.SendPropertyChanged(nameof(Id));
+            }
+        }
+
+        private byte[] _TimeStamp;
+        public override byte[] TimeStamp {
+            get {
+                return this._TimeStamp;
+            }
+
+            set {
+                EventoBO self = this;
+                if (object.Equals(this._TimeStamp, value)) {
+                    return;
+                }
+
+                this._TimeStamp = value;
+                self.SendPropertyChanged(nameof(TimeStamp));
+            }
+        }
+
+        private DateTime _DataEHoraDaCriacao;
+        public DateTime DataEHoraDaCriacao {
+            get {
+                return this._DataEHoraDaCriacao;
+            }
+
+            set {
+                EventoBO self = this;
+                if ((this._DataEHoraDaCriacao == value)) {
+                    return;
+                }
+
+                this._DataEHoraDaCriacao = value;
+                self.SendPropertyChanged(nameof(DataEHoraDaCriacao));
+            }
+        }
+
+        private int _IdUsuario;
+        public int IdUsuario {
+            get {
+                return this._IdUsuario;
+            }
+
+            set {
+                EventoBO self = this;
+                if ((this._IdUsuario == value)) {
+                    return;
+                }
+
+                this._IdUsuario = value;
+                self.SendPropertyChanged(nameof(IdUsuario));
+            }
+        }
+
+        private string _Origem;
+        public string Origem {
+            get {
+                return this._Origem;
+            }
+
+            set {
+                EventoBO self = this;
+                if (string.Equals(this._Origem, value, StringComparison.Ordinal)) {
+                    return;
+                }
+
+                this._Origem = value;
+                self.SendPropertyChanged(nameof(Origem));
+            }
+        }
+
+        private int _IdOrigem;
+        public int IdOrigem {
+            get {
+                return this._IdOrigem;
+            }
+
+            set {
+                EventoBO self = this;
+                if ((this._IdOrigem == value)) {
+                    return;
+                }
+
+                this._IdOrigem = value;
+                self.SendPropertyChanged(nameof(IdOrigem));
+            }
+        }
+
+        private string _Classe;
+        public string Classe {
+            get {
+                return this._Classe;
+            }
+
+            set {
+                EventoBO self = this;
+                if (string.Equals(this._Classe, value, StringComparison.Ordinal)) {
+                    return;
+                }
+
+                this._Classe = value;
+                self.SendPropertyChanged(nameof(Classe));
+            }
+        }
+
+        private string _Dados;
+        public string Dados {
+            get {
+                return this._Dados;
+            }
+
+            set {
+                EventoBO self = this;
+                if (string.Equals(this._Dados, value, StringComparison.Ordinal)) {
+                    return;
+                }
+
+                this._Dados = value;
+                self.SendPropertyChanged(nameof(Dados));
+            }
+        }
+
+        private Nullable<DateTime> _DataEHoraDoProcessamento;
+        public Nullable<DateTime> DataEHoraDoProcessamento {
+            get {
+                return this._DataEHoraDoProcessamento;
+            }
+
+            set {
+                EventoBO self = this;
+                if ((this._DataEHoraDoProcessamento == value)) {
+                    return;
+                }
+
+                this._DataEHoraDoProcessamento = value;
+                self.SendPropertyChanged(nameof(DataEHoraDoProcessamento));
+            }
+        }
+    }
+}
