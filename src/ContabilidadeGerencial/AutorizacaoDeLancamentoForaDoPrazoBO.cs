@@ -21,7 +21,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mIdUsuario != value)
                 {
                     this.mIdUsuario = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.IdUsuario);
+                    OnPropertyChanged(nameof(IdUsuario));
                 }
             }
         }
@@ -38,7 +38,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mDataDeReferenciaInicial != value)
                 {
                     this.mDataDeReferenciaInicial = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.DataDeReferenciaInicial);
+                    OnPropertyChanged(nameof(DataDeReferenciaInicial));
                 }
             }
         }
@@ -55,7 +55,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mDataDeReferenciaFinal != value)
                 {
                     this.mDataDeReferenciaFinal = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.DataDeReferenciaFinal);
+                    OnPropertyChanged(nameof(DataDeReferenciaFinal));
                 }
             }
         }
@@ -72,7 +72,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mDataDeVigenciaInicial != value)
                 {
                     this.mDataDeVigenciaInicial = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.DataDeVigenciaInicial);
+                    OnPropertyChanged(nameof(DataDeVigenciaInicial));
                 }
             }
         }
@@ -89,7 +89,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mDataDeVigenciaFinal != value)
                 {
                     this.mDataDeVigenciaFinal = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.DataDeVigenciaFinal);
+                    OnPropertyChanged(nameof(DataDeVigenciaFinal));
                 }
             }
         }
@@ -106,7 +106,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mDataEHoraDaCriacao != value)
                 {
                     this.mDataEHoraDaCriacao = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.DataEHoraDaCriacao);
+                    OnPropertyChanged(nameof(DataEHoraDaCriacao));
                 }
             }
         }
@@ -123,7 +123,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mDataEHoraDoCancelamento != value)
                 {
                     this.mDataEHoraDoCancelamento = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.DataEHoraDoCancelamento);
+                    OnPropertyChanged(nameof(DataEHoraDoCancelamento));
                 }
             }
         }
@@ -140,7 +140,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mIdUsuarioCriador != value)
                 {
                     this.mIdUsuarioCriador = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.IdUsuarioCriador);
+                    OnPropertyChanged(nameof(IdUsuarioCriador));
                 }
             }
         }
@@ -157,7 +157,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mIdUsuarioCancelador != value)
                 {
                     this.mIdUsuarioCancelador = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.IdUsuarioCancelador);
+                    OnPropertyChanged(nameof(IdUsuarioCancelador));
                 }
             }
         }
@@ -174,7 +174,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mMotivo != value)
                 {
                     this.mMotivo = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.Motivo);
+                    OnPropertyChanged(nameof(Motivo));
                 }
             }
         }

@@ -12,7 +12,7 @@ namespace Domain.Financeiro
             {
                 if (string.Equals(_Sigla, value)) return;
                 _Sigla = value;
-                NotifyChanged(field.Sigla);
+                OnPropertyChanged(nameof(Sigla));
             }
         }
         private String _Nome;
@@ -23,7 +23,7 @@ namespace Domain.Financeiro
             {
                 if (string.Equals(_Nome, value)) return;
                 _Nome = value;
-                NotifyChanged(field.Nome);
+                OnPropertyChanged(nameof(Nome));
             }
         }
     }

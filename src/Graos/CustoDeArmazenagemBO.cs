@@ -20,87 +20,87 @@ namespace Domain.Graos
         public int IdLocalDeArmazenagem
         {
             get { return this.idLocalDeArmazenagem; }
-            set { if (this.idLocalDeArmazenagem == value) return; this.idLocalDeArmazenagem = value; this.NotificaAlteracao(InfoPropriedades.IdLocalDeArmazenagem); }
+            set { if (this.idLocalDeArmazenagem == value) return; this.idLocalDeArmazenagem = value; this.OnPropertyChanged(nameof(IdLocalDeArmazenagem)); }
         }
 
         public int IdItemDeEstoque
         {
             get { return this.idItemDeEstoque; }
-            set { if (this.idItemDeEstoque == value) return; this.idItemDeEstoque = value; this.NotificaAlteracao( InfoPropriedades.ItemDeEstoque, InfoPropriedades.IdItemDeEstoque); this.itemDeEstoque = null; }
+            set { if (this.idItemDeEstoque == value) return; this.idItemDeEstoque = value; this.OnPropertyChanged(nameof(ItemDeEstoque)); this.OnPropertyChanged(nameof(IdItemDeEstoque)); this.itemDeEstoque = null; }
         }
 
         public int Ano
         {
             get { return this.ano; }
-            set { if (this.ano == value) return; this.ano = value; this.NotificaAlteracao( InfoPropriedades.Quinzena, InfoPropriedades.Ano); this.quinzena = null; }
+            set { if (this.ano == value) return; this.ano = value; this.OnPropertyChanged(nameof(Quinzena)); this.OnPropertyChanged(nameof(Ano)); this.quinzena = null; }
         }
 
         public int Mes
         {
             get { return this.mes; }
-            set { if (this.mes == value) return; this.mes = value; this.NotificaAlteracao( InfoPropriedades.Quinzena, InfoPropriedades.Mes); this.quinzena = null; }
+            set { if (this.mes == value) return; this.mes = value; this.OnPropertyChanged(nameof(Quinzena)); this.OnPropertyChanged(nameof(Mes)); this.quinzena = null; }
         }
 
         public int NumeroDaQuinzena
         {
             get { return this.numeroDaQuinzena; }
-            set { if (this.numeroDaQuinzena == value) return; this.numeroDaQuinzena = value; this.NotificaAlteracao( InfoPropriedades.Quinzena, InfoPropriedades.NumeroDaQuinzena); this.quinzena = null; }
+            set { if (this.numeroDaQuinzena == value) return; this.numeroDaQuinzena = value; this.OnPropertyChanged(nameof(Quinzena)); this.OnPropertyChanged(nameof(NumeroDaQuinzena)); this.quinzena = null; }
         }
 
         private int entradas;
         public int Entradas
         {
             get { return this.entradas; }
-            set { if (this.entradas == value) return; this.entradas = value; this.NotificaAlteracao(InfoPropriedades.Entradas); }
+            set { if (this.entradas == value) return; this.entradas = value; this.OnPropertyChanged(nameof(Entradas)); }
         }
 
         private int saidas;
         public int Saidas
         {
             get { return this.saidas; }
-            set { if (this.saidas == value) return; this.saidas = value; this.NotificaAlteracao(InfoPropriedades.Saidas); }
+            set { if (this.saidas == value) return; this.saidas = value; this.OnPropertyChanged(nameof(Saidas)); }
         }
 
         private int estoque;
         public int Estoque
         {
             get { return this.estoque; }
-            set { if (this.estoque == value) return; this.estoque = value; this.NotificaAlteracao(InfoPropriedades.Estoque); }
+            set { if (this.estoque == value) return; this.estoque = value; this.OnPropertyChanged(nameof(Estoque)); }
         }
 
         private int baseDeCalculo;
         public int BaseDeCalculo
         {
             get { return this.baseDeCalculo; }
-            set { if (this.baseDeCalculo == value) return; this.baseDeCalculo = value; this.NotificaAlteracao(InfoPropriedades.BaseDeCalculo); }
+            set { if (this.baseDeCalculo == value) return; this.baseDeCalculo = value; this.OnPropertyChanged(nameof(BaseDeCalculo)); }
         }
 
         private int quebraTecnica;
         public int QuebraTecnica
         {
             get { return this.quebraTecnica; }
-            set { if (this.quebraTecnica == value) return; this.quebraTecnica = value; this.NotificaAlteracao(InfoPropriedades.QuebraTecnica); }
+            set { if (this.quebraTecnica == value) return; this.quebraTecnica = value; this.OnPropertyChanged(nameof(QuebraTecnica)); }
         }
 
         private decimal custoRecepcao;
         public decimal CustoRecepcao
         {
             get { return this.custoRecepcao; }
-            set { if (decimal.Equals(this.custoRecepcao, value)) return; this.custoRecepcao = value; this.NotificaAlteracao(InfoPropriedades.CustoRecepcao); }
+            set { if (decimal.Equals(this.custoRecepcao, value)) return; this.custoRecepcao = value; this.OnPropertyChanged(nameof(CustoRecepcao)); }
         }
 
         private decimal custoArmazenagem;
         public decimal CustoArmazenagem
         {
             get { return this.custoArmazenagem; }
-            set { if (decimal.Equals(this.custoArmazenagem, value)) return; this.custoArmazenagem = value; this.NotificaAlteracao(InfoPropriedades.CustoArmazenagem); }
+            set { if (decimal.Equals(this.custoArmazenagem, value)) return; this.custoArmazenagem = value; this.OnPropertyChanged(nameof(CustoArmazenagem)); }
         }
 
         private int? idMovimentoQuebraTecnica;
         public int? IdMovimentoQuebraTecnica
         {
             get { return this.idMovimentoQuebraTecnica; }
-            set { if (this.idMovimentoQuebraTecnica == value) return; this.idMovimentoQuebraTecnica = value; this.NotificaAlteracao(InfoPropriedades.IdMovimentoQuebraTecnica); }
+            set { if (this.idMovimentoQuebraTecnica == value) return; this.idMovimentoQuebraTecnica = value; this.OnPropertyChanged(nameof(IdMovimentoQuebraTecnica)); }
         }
         #endregion
 

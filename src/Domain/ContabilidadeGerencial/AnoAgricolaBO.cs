@@ -21,7 +21,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mAnoInicial != value)
                 {
                     this.mAnoInicial = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.AnoInicial);
+                    OnPropertyChanged(nameof(AnoInicial));
                 }
             }
         }
@@ -38,7 +38,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mAnoFinal != value)
                 {
                     this.mAnoFinal = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.AnoFinal);
+                    OnPropertyChanged(nameof(AnoFinal));
                 }
             }
         }
@@ -55,7 +55,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mAtivo != value)
                 {
                     this.mAtivo = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.Ativo);
+                    OnPropertyChanged(nameof(Ativo));
                 }
 
             }
@@ -72,7 +72,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mAnoFormatado != value)
                 {
                     this.mAnoFormatado = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.AnoFormatado);
+                    OnPropertyChanged(nameof(AnoFormatado));
                 }
             }
         }
@@ -89,7 +89,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mDataInicial != value)
                 {
                     this.mDataInicial = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.DataInicial);
+                    OnPropertyChanged(nameof(DataInicial));
                 }
             }
         }
@@ -106,7 +106,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mDataFinal != value)
                 {
                     this.mDataFinal = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.DataFinal);
+                    OnPropertyChanged(nameof(DataFinal));
                 }
             }
         }

@@ -25,7 +25,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mOrigem != value)
                 {
                     mOrigem = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.Origem);
+                    OnPropertyChanged(nameof(Origem));
                 }
             }
         }
@@ -43,7 +43,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mIdOrigem != value)
                 {
                     mIdOrigem = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.IdOrigem);
+                    OnPropertyChanged(nameof(IdOrigem));
                 }
             }
         }
@@ -61,7 +61,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mDescricao != value)
                 {
                     this.mDescricao = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.Descricao);
+                    OnPropertyChanged(nameof(Descricao));
                 }
             }
         }
@@ -79,7 +79,7 @@ namespace Domain.ContabilidadeGerencial
                 if (this.mValor != value)
                 {
                     this.mValor = value;
-                    INotificaPropriedadeAlterada(NomesDePropriedades.Valor);
+                    OnPropertyChanged(nameof(Valor));
                 }
             }
         }
@@ -134,7 +134,7 @@ namespace Domain.ContabilidadeGerencial
                     if (this.mIdApropriacao != value)
                     {
                         this.mIdApropriacao = value;
-                        INotificaPropriedadeAlterada(NomesDePropriedades.IdApropriacao);
+                        OnPropertyChanged(nameof(IdApropriacao));
                     }
                 }
             }
@@ -151,7 +151,7 @@ namespace Domain.ContabilidadeGerencial
                     if (this.mIdConta != value)
                     {
                         this.mIdConta = value;
-                        INotificaPropriedadeAlterada(NomesDePropriedades.IdConta);
+                        OnPropertyChanged(nameof(IdConta));
                     }
                 }
             }
@@ -168,7 +168,7 @@ namespace Domain.ContabilidadeGerencial
                     if (this.mPercentagem != value)
                     {
                         this.mPercentagem = value;
-                        INotificaPropriedadeAlterada(NomesDePropriedades.Percentagem);
+                        OnPropertyChanged(nameof(Percentagem));
                     }
                 }
             }
@@ -185,7 +185,7 @@ namespace Domain.ContabilidadeGerencial
                     if (this.mValor != value)
                     {
                         this.mValor = value;
-                        INotificaPropriedadeAlterada(NomesDePropriedades.Valor);
+                        OnPropertyChanged(nameof(Valor));
                     }
                 }
             }

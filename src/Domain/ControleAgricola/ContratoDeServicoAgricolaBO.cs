@@ -15,7 +15,7 @@ namespace Domain.ControleAgricola
                 if (idEmpresa == value) return;
 
                 idEmpresa = value;
-                this.jr(hz.IdEmpresa);
+                this.OnPropertyChanged(nameof(IdEmpresa));
             }
         }
         public int IdFornecedor
@@ -26,8 +26,8 @@ namespace Domain.ControleAgricola
                 if (idFornecedor == value) return;
 
                 idFornecedor = value;
-                this.jr(hz.Fornecedor);
-                this.jr(hz.IdFornecedor);
+                this.OnPropertyChanged(nameof(Fornecedor));
+                this.OnPropertyChanged(nameof(IdFornecedor));
 
                 fornecedor = null;
             }
@@ -40,7 +40,7 @@ namespace Domain.ControleAgricola
                 if (string.Equals(numeroContrato, value, StringComparison.Ordinal)) return;
 
                 numeroContrato = value;
-                this.jr(hz.NumeroContrato);
+                this.OnPropertyChanged(nameof(NumeroContrato));
             }
         }
         public DateTime DataInicio
@@ -51,7 +51,7 @@ namespace Domain.ControleAgricola
                 if (DateTime.Equals(dataInicio, value)) return;
 
                 dataInicio = value;
-                this.jr(hz.DataInicio);
+                this.OnPropertyChanged(nameof(DataInicio));
             }
         }
         public DateTime DataTermino
@@ -62,7 +62,7 @@ namespace Domain.ControleAgricola
                 if (DateTime.Equals(dataTermino, value)) return;
 
                 dataTermino = value;
-                this.jr(hz.DataTermino);
+                this.OnPropertyChanged(nameof(DataTermino));
             }
         }
         public string Observacao
@@ -73,7 +73,7 @@ namespace Domain.ControleAgricola
                 if (string.Equals(observacao, value, StringComparison.Ordinal)) return;
 
                 observacao = value;
-                this.jr(hz.Observacao);
+                this.OnPropertyChanged(nameof(Observacao));
             }
         }
         public string Situacao
@@ -84,7 +84,7 @@ namespace Domain.ControleAgricola
                 if (string.Equals(situacao, value, StringComparison.Ordinal)) return;
 
                 situacao = value;
-                this.jr(hz.Situacao);
+                this.OnPropertyChanged(nameof(Situacao));
             }
         }
         public ClienteFornecedorBO Fornecedor
@@ -108,7 +108,7 @@ namespace Domain.ControleAgricola
                 if (Equals(operacoesContratadas, value)) return;
 
                 operacoesContratadas = value;
-                this.jr(hz.OperacoesContratadas);
+                this.OnPropertyChanged(nameof(OperacoesContratadas));
             }
         }
 
@@ -132,7 +132,7 @@ namespace Domain.ControleAgricola
                     if (idContrato == value) return;
 
                     idContrato = value;
-                    this.jr(hz.IdContrato);
+                    this.OnPropertyChanged(nameof(IdContrato));
                 }
             }
 
@@ -144,7 +144,7 @@ namespace Domain.ControleAgricola
                     if (idOperacao == value) return;
 
                     idOperacao = value;
-                    this.jr(hz.IdOperacao);
+                    this.OnPropertyChanged(nameof(IdOperacao));
                 }
             }
 
@@ -156,7 +156,7 @@ namespace Domain.ControleAgricola
                     if (idCultura == value) return;
 
                     idCultura = value;
-                    this.jr(hz.IdCultura);
+                    this.OnPropertyChanged(nameof(IdCultura));
                 }
             }
 
@@ -168,7 +168,7 @@ namespace Domain.ControleAgricola
                     if (decimal.Equals(valor, value)) return;
 
                     valor = value;
-                    this.jr(hz.Valor);
+                    this.OnPropertyChanged(nameof(Valor));
                 }
             }
 

@@ -12,7 +12,7 @@ namespace Domain.ControleAgricola
                 if (string.Equals(nome, value, StringComparison.Ordinal)) return;
 
                 nome = value;
-                this.jr(hz.Nome);
+                this.OnPropertyChanged(nameof(Nome));
             }
         }
         public int? IdContaContabil
@@ -23,7 +23,7 @@ namespace Domain.ControleAgricola
                 if (Nullable.Equals(idContaContabil, value)) return;
 
                 idContaContabil = value;
-                this.jr(hz.IdContaContabil);
+                this.OnPropertyChanged(nameof(IdContaContabil));
             }
         }
         public int IdUnidadeDeMedida
@@ -34,7 +34,7 @@ namespace Domain.ControleAgricola
                 if (idUnidadeDeMedida == value) return;
 
                 idUnidadeDeMedida = value;
-                this.jr(hz.IdUnidadeDeMedida);
+                this.OnPropertyChanged(nameof(IdUnidadeDeMedida));
             }
         }
         public bool Ativa
@@ -45,7 +45,7 @@ namespace Domain.ControleAgricola
                 if (ativa == value) return;
 
                 ativa = value;
-                this.jr(hz.Ativa);
+                this.OnPropertyChanged(nameof(Ativa));
             }
         }
 

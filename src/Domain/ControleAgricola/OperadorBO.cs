@@ -13,7 +13,7 @@ namespace Domain.ControleAgricola
                 if (string.Equals(nome, value, StringComparison.Ordinal)) return;
 
                 nome = value;
-                this.jr(hz.Nome);
+                this.OnPropertyChanged(nameof(Nome));
             }
         }
         public int? IdFazenda
@@ -24,7 +24,7 @@ namespace Domain.ControleAgricola
                 if (Nullable.Equals(idFazenda, value)) return;
 
                 idFazenda = value;
-                this.jr(hz.IdFazenda);
+                this.OnPropertyChanged(nameof(IdFazenda));
             }
         }
         public int? IdFuncionario
@@ -35,7 +35,7 @@ namespace Domain.ControleAgricola
                 if (Nullable.Equals(idFuncionario, value)) return;
 
                 idFuncionario = value;
-                this.jr(hz.IdFuncionario);
+                this.OnPropertyChanged(nameof(IdFuncionario));
             }
         }
         public bool IsAtivo
@@ -46,7 +46,7 @@ namespace Domain.ControleAgricola
                 if (isAtivo == value) return;
 
                 isAtivo = value;
-                this.jr(hz.IsAtivo);
+                this.OnPropertyChanged(nameof(IsAtivo));
             }
         }
         public void Atualiza(OperadorDTO operadorDTO)

@@ -18,7 +18,7 @@ namespace Domain.Estoques
                 }
 
                 nome = value;
-                jr(hz.Nome);
+                OnPropertyChanged(nameof(Nome));
             }
         }
 
@@ -35,7 +35,7 @@ namespace Domain.Estoques
                 }
 
                 ativo = value;
-                jr(hz.Ativo);
+                OnPropertyChanged(nameof(Ativo));
             }
         }
 
@@ -52,7 +52,7 @@ namespace Domain.Estoques
                 }
 
                 idContaOrcamento = value;
-                jr(hz.IdContaOrcamento);
+                OnPropertyChanged(nameof(IdContaOrcamento));
             }
         }
 
@@ -69,7 +69,7 @@ namespace Domain.Estoques
                 }
 
                 idContaContabil = value;
-                jr(hz.IdContaContabil);
+                OnPropertyChanged(nameof(IdContaContabil));
             }
         }
 
@@ -86,7 +86,7 @@ namespace Domain.Estoques
                 }
 
                 idCustoDespesa = value;
-                jr(hz.IdCustoDespesa);
+                OnPropertyChanged(nameof(IdCustoDespesa));
             }
         }
 
@@ -103,8 +103,8 @@ namespace Domain.Estoques
                 }
 
                 idContaMercadoriasAReceber = value;
-                jr(hz.ContaDeMercadoriasAReceber);
-                jr(hz.IdContaMercadoriasAReceber);
+                OnPropertyChanged(nameof(ContaDeMercadoriasAReceber));
+                OnPropertyChanged(nameof(IdContaMercadoriasAReceber));
                 contaDeMercadoriasAReceber = null;
             }
         }

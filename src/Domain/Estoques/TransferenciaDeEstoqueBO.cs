@@ -23,7 +23,7 @@ namespace Domain.Estoques
                 }
 
                 dataReferencia = value;
-                jr(hz.DataReferencia);
+                OnPropertyChanged(nameof(DataReferencia));
             }
         }
 
@@ -43,8 +43,8 @@ namespace Domain.Estoques
                 }
 
                 idLocalDeOrigem = value;
-                jr(hz.LocalDeOrigem);
-                jr(hz.IdLocalDeOrigem);
+                OnPropertyChanged(nameof(LocalDeOrigem));
+                OnPropertyChanged(nameof(IdLocalDeOrigem));
                 localDeOrigem = null;
             }
         }
@@ -65,8 +65,8 @@ namespace Domain.Estoques
                 }
 
                 idLocalDeDestino = value;
-                jr(hz.LocalDeDestino);
-                jr(hz.IdLocalDeDestino);
+                OnPropertyChanged(nameof(LocalDeDestino));
+                OnPropertyChanged(nameof(IdLocalDeDestino));
                 localDeDestino = null;
             }
         }
@@ -87,8 +87,8 @@ namespace Domain.Estoques
                 }
 
                 idItemDeEstoque = value;
-                jr(hz.ItemDeEstoque);
-                jr(hz.IdItemDeEstoque);
+                OnPropertyChanged(nameof(ItemDeEstoque));
+                OnPropertyChanged(nameof(IdItemDeEstoque));
                 itemDeEstoque = null;
             }
         }
@@ -109,7 +109,7 @@ namespace Domain.Estoques
                 }
 
                 numeroDoLote = value == string.Empty ? null : value;
-                jr(hz.NumeroDoLote);
+                OnPropertyChanged(nameof(NumeroDoLote));
             }
         }
 
@@ -126,7 +126,7 @@ namespace Domain.Estoques
                 }
 
                 quantidade = value;
-                jr(hz.Quantidade);
+                OnPropertyChanged(nameof(Quantidade));
             }
         }
 
@@ -143,7 +143,7 @@ namespace Domain.Estoques
                 }
 
                 numeroDocumento = value;
-                jr(hz.NumeroDocumento);
+                OnPropertyChanged(nameof(NumeroDocumento));
             }
         }
 

@@ -19,7 +19,7 @@ namespace Domain.Estoques
                 }
 
                 abreviatura = value;
-                jr(hz.Abreviatura);
+                OnPropertyChanged(nameof(Abreviatura));
             }
         }
 
@@ -36,7 +36,7 @@ namespace Domain.Estoques
                 }
 
                 idUnidadeBasica = value;
-                jr(hz.IdUnidadeBasica);
+                OnPropertyChanged(nameof(IdUnidadeBasica));
             }
         }
 
@@ -51,7 +51,7 @@ namespace Domain.Estoques
                 }
 
                 multiplo = value;
-                jr(hz.Multiplo);
+                OnPropertyChanged(nameof(Multiplo));
             }
         }
 
@@ -68,7 +68,7 @@ namespace Domain.Estoques
                 }
 
                 fatorDeConversaoParaKg = value;
-                jr(hz.FatorDeConversaoParaKg);
+                OnPropertyChanged(nameof(FatorDeConversaoParaKg));
             }
         }
 

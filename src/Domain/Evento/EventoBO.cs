@@ -14,7 +14,7 @@ namespace Domain.Evento {
                 }
 
                 this._Id = value;
-                self.SendPropertyChanged(nameof(Id));
+                self.OnPropertyChanged(nameof(Id));
             }
         }
 
@@ -31,7 +31,7 @@ namespace Domain.Evento {
                 }
 
                 this._TimeStamp = value;
-                self.SendPropertyChanged(nameof(TimeStamp));
+                self.OnPropertyChanged(nameof(TimeStamp));
             }
         }
 
@@ -48,7 +48,7 @@ namespace Domain.Evento {
                 }
 
                 this._DataEHoraDaCriacao = value;
-                self.SendPropertyChanged(nameof(DataEHoraDaCriacao));
+                self.OnPropertyChanged(nameof(DataEHoraDaCriacao));
             }
         }
 
@@ -65,7 +65,7 @@ namespace Domain.Evento {
                 }
 
                 this._IdUsuario = value;
-                self.SendPropertyChanged(nameof(IdUsuario));
+                self.OnPropertyChanged(nameof(IdUsuario));
             }
         }
 
@@ -82,7 +82,7 @@ namespace Domain.Evento {
                 }
 
                 this._Origem = value;
-                self.SendPropertyChanged(nameof(Origem));
+                self.OnPropertyChanged(nameof(Origem));
             }
         }
 
@@ -99,7 +99,7 @@ namespace Domain.Evento {
                 }
 
                 this._IdOrigem = value;
-                self.SendPropertyChanged(nameof(IdOrigem));
+                self.OnPropertyChanged(nameof(IdOrigem));
             }
         }
 
@@ -116,7 +116,7 @@ namespace Domain.Evento {
                 }
 
                 this._Classe = value;
-                self.SendPropertyChanged(nameof(Classe));
+                self.OnPropertyChanged(nameof(Classe));
             }
         }
 
@@ -133,7 +133,7 @@ namespace Domain.Evento {
                 }
 
                 this._Dados = value;
-                self.SendPropertyChanged(nameof(Dados));
+                self.OnPropertyChanged(nameof(Dados));
             }
         }
 
@@ -150,7 +150,7 @@ namespace Domain.Evento {
                 }
 
                 this._DataEHoraDoProcessamento = value;
-                self.SendPropertyChanged(nameof(DataEHoraDoProcessamento));
+                self.OnPropertyChanged(nameof(DataEHoraDoProcessamento));
             }
         }
     }

@@ -17,7 +17,7 @@ namespace Domain.Frota {
                 }
 
                 this._IdItemDeImobilizado = value;
-                self.SendPropertyChanged("IdItemDeImobilizado");
+                self.OnPropertyChanged(nameof(IdItemDeImobilizado));
             }
         }
 
@@ -34,7 +34,7 @@ namespace Domain.Frota {
                 }
 
                 this._IdTipoDeManutencao = value;
-                self.SendPropertyChanged("IdTipoDeManutencao");
+                self.OnPropertyChanged(nameof(IdTipoDeManutencao));
             }
         }
 
@@ -52,7 +52,7 @@ namespace Domain.Frota {
                 }
 
                 this._TipoDeCiclo = value;
-                self.SendPropertyChanged("TipoDeCiclo");
+                self.OnPropertyChanged(nameof(TipoDeCiclo));
             }
         }
 
@@ -69,7 +69,7 @@ namespace Domain.Frota {
                 }
 
                 this._Ciclo = value;
-                self.SendPropertyChanged("Ciclo");
+                self.OnPropertyChanged(nameof(Ciclo));
             }
         }
 
@@ -86,7 +86,7 @@ namespace Domain.Frota {
                 }
 
                 this._HorasPrimeiraOcorrencia = value;
-                self.SendPropertyChanged("HorasPrimeiraOcorrencia");
+                self.OnPropertyChanged(nameof(HorasPrimeiraOcorrencia));
             }
         }
 
@@ -103,7 +103,7 @@ namespace Domain.Frota {
                 }
 
                 this._KmPrimeiraOcorrencia = value;
-                self.SendPropertyChanged("KmPrimeiraOcorrencia");
+                self.OnPropertyChanged(nameof(KmPrimeiraOcorrencia));
             }
         }
 
@@ -120,7 +120,7 @@ namespace Domain.Frota {
                 }
 
                 this._DataPrimeiraOcorrencia = value;
-                self.SendPropertyChanged("DataPrimeiraOcorrencia");
+                self.OnPropertyChanged(nameof(DataPrimeiraOcorrencia));
             }
         }
 
@@ -137,7 +137,7 @@ namespace Domain.Frota {
                 }
 
                 this._IsAtiva = value;
-                self.SendPropertyChanged("IsAtiva");
+                self.OnPropertyChanged(nameof(IsAtiva));
             }
         }
 
@@ -155,7 +155,7 @@ namespace Domain.Frota {
                 }
 
                 this._Observacoes = value;
-                self.SendPropertyChanged("Observacoes");
+                self.OnPropertyChanged(nameof(Observacoes));
             }
         }
 

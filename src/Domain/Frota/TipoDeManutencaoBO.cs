@@ -18,7 +18,7 @@ namespace Domain.Frota {
                 }
 
                 this._Descricao = value;
-                self.SendPropertyChanged("Descricao");
+                self.OnPropertyChanged(nameof(Descricao));
             }
         }
 
@@ -35,7 +35,7 @@ namespace Domain.Frota {
                 }
 
                 this._IsAtivo = value;
-                self.SendPropertyChanged("IsAtivo");
+                self.OnPropertyChanged(nameof(IsAtivo));
             }
         }
 
@@ -53,7 +53,7 @@ namespace Domain.Frota {
                 }
 
                 this._Observacoes = value;
-                self.SendPropertyChanged("Observacoes");
+                self.OnPropertyChanged(nameof(Observacoes));
             }
         }
 

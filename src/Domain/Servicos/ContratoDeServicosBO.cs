@@ -36,21 +36,21 @@ namespace Domain.Servicos
 			set
 			{
 				if (DateTime.Equals(dataContratacao, value)) return;
-				dataContratacao = value; OnPropertyChanged(ValmetroPropertyName.DataContratacao);
+				dataContratacao = value; OnPropertyChanged(nameof(DataContratacao));
 			}
 		}
-		public int IdEmpresa { get => idEmpresa; set { if (idEmpresa == value) return; idEmpresa = value; OnPropertyChanged(ValmetroPropertyName.IdEmpresa); } }
-		public int IdUnidadeDeNegocio { get => idUnidadeDeNegocio; set { if (idUnidadeDeNegocio == value) return; idUnidadeDeNegocio = value; OnPropertyChanged(ValmetroPropertyName.IdUnidadeDeNegocio); } }
-		public int IdCliente { get => idCliente; set { if (idCliente == value) return; idCliente = value; OnPropertyChanged(ValmetroPropertyName.IdCliente); } }
-		public int? IdRepresentante { get => idRepresentante; set { if (idRepresentante == value) return; idRepresentante = value; OnPropertyChanged(ValmetroPropertyName.IdRepresentante); } }
-		public string NumeroContrato { get => numeroContrato; set { if (numeroContrato == value) return; numeroContrato = value; OnPropertyChanged(ValmetroPropertyName.NumeroContrato); } }
+		public int IdEmpresa { get => idEmpresa; set { if (idEmpresa == value) return; idEmpresa = value; OnPropertyChanged(nameof(IdEmpresa)); } }
+		public int IdUnidadeDeNegocio { get => idUnidadeDeNegocio; set { if (idUnidadeDeNegocio == value) return; idUnidadeDeNegocio = value; OnPropertyChanged(nameof(IdUnidadeDeNegocio)); } }
+		public int IdCliente { get => idCliente; set { if (idCliente == value) return; idCliente = value; OnPropertyChanged(nameof(IdCliente)); } }
+		public int? IdRepresentante { get => idRepresentante; set { if (idRepresentante == value) return; idRepresentante = value; OnPropertyChanged(nameof(IdRepresentante)); } }
+		public string NumeroContrato { get => numeroContrato; set { if (numeroContrato == value) return; numeroContrato = value; OnPropertyChanged(nameof(NumeroContrato)); } }
 		public DateTime DataInicio
 		{
 			get => dataInicio;
 			set
 			{
 				if (DateTime.Equals(dataInicio, value)) return;
-				dataInicio = value; OnPropertyChanged(ValmetroPropertyName.DataInicio);
+				dataInicio = value; OnPropertyChanged(nameof(DataInicio));
 			}
 		}
 		public DateTime DataTermino
@@ -59,17 +59,17 @@ namespace Domain.Servicos
 			set
 			{
 				if (DateTime.Equals(dataTermino, value)) return;
-				dataTermino = value; OnPropertyChanged(ValmetroPropertyName.DataTermino);
+				dataTermino = value; OnPropertyChanged(nameof(DataTermino));
 			}
 		}
-		public Boolean Ativo { get => ativo; set { if (ativo == value) return; ativo = value; OnPropertyChanged(ValmetroPropertyName.Ativo); } }
-		public string NomeDoProjeto { get => nomeDoProjeto; set { if (nomeDoProjeto == value) return; nomeDoProjeto = value; OnPropertyChanged(ValmetroPropertyName.NomeDoProjeto); } }
+		public Boolean Ativo { get => ativo; set { if (ativo == value) return; ativo = value; OnPropertyChanged(nameof(Ativo)); } }
+		public string NomeDoProjeto { get => nomeDoProjeto; set { if (nomeDoProjeto == value) return; nomeDoProjeto = value; OnPropertyChanged(nameof(NomeDoProjeto)); } }
 
-		public string SituacaoDoProjeto { get => situacaoDoProjeto; set { if (situacaoDoProjeto == value) return; situacaoDoProjeto = value; OnPropertyChanged(ValmetroPropertyName.SituacaoDoProjeto); } }
-		public string NomeDoIndiceDeReajuste { get => nomeDoIndiceDeReajuste; set { if (nomeDoIndiceDeReajuste == value) return; nomeDoIndiceDeReajuste = value; OnPropertyChanged(ValmetroPropertyName.NomeDoIndiceDeReajuste); } }
-		public DateTime? DataDoUltimoReajuste { get => dataDoUltimoReajuste; set { if (DateTime.Equals(dataDoUltimoReajuste, value)) return; dataDoUltimoReajuste = value; OnPropertyChanged(ValmetroPropertyName.DataDoUltimoReajuste); } }
-		public string FormaDeCobranca { get => formaDeCobranca; set { if (formaDeCobranca == value) return; formaDeCobranca = value; OnPropertyChanged(ValmetroPropertyName.FormaDeCobranca); } }
-		public string Observacao { get => observacao; set { if (observacao == value) return; observacao = value; OnPropertyChanged(ValmetroPropertyName.Observacao); } }
+		public string SituacaoDoProjeto { get => situacaoDoProjeto; set { if (situacaoDoProjeto == value) return; situacaoDoProjeto = value; OnPropertyChanged(nameof(SituacaoDoProjeto)); } }
+		public string NomeDoIndiceDeReajuste { get => nomeDoIndiceDeReajuste; set { if (nomeDoIndiceDeReajuste == value) return; nomeDoIndiceDeReajuste = value; OnPropertyChanged(nameof(NomeDoIndiceDeReajuste)); } }
+		public DateTime? DataDoUltimoReajuste { get => dataDoUltimoReajuste; set { if (DateTime.Equals(dataDoUltimoReajuste, value)) return; dataDoUltimoReajuste = value; OnPropertyChanged(nameof(DataDoUltimoReajuste)); } }
+		public string FormaDeCobranca { get => formaDeCobranca; set { if (formaDeCobranca == value) return; formaDeCobranca = value; OnPropertyChanged(nameof(FormaDeCobranca)); } }
+		public string Observacao { get => observacao; set { if (observacao == value) return; observacao = value; OnPropertyChanged(nameof(Observacao)); } }
 
 		public decimal? Valor
 		{
@@ -107,24 +107,24 @@ namespace Domain.Servicos
 			int idContaDeReceita;
 			List<Parcela> parcelas;
 
-			public int IdContrato { get => idContrato; set { if (idContrato == value) return; idContrato = value; OnPropertyChanged(ValmetroPropertyName.IdContrato); } }
-			public int IdServico { get => idServico; set { if (idServico == value) return; idServico = value; OnPropertyChanged(ValmetroPropertyName.IdServico); } }
-			public string DescricaoParaNF { get => descricaoParaNF; set { if (descricaoParaNF == value) return; descricaoParaNF = value; OnPropertyChanged(ValmetroPropertyName.DescricaoParaNF); } }
-			public string FormaDeRemuneracao { get => formaDeRemuneracao; set { if (formaDeRemuneracao == value) return; formaDeRemuneracao = value; OnPropertyChanged(ValmetroPropertyName.FormaDeRemuneracao); } }
+			public int IdContrato { get => idContrato; set { if (idContrato == value) return; idContrato = value; OnPropertyChanged(nameof(IdContrato)); } }
+			public int IdServico { get => idServico; set { if (idServico == value) return; idServico = value; OnPropertyChanged(nameof(IdServico)); } }
+			public string DescricaoParaNF { get => descricaoParaNF; set { if (descricaoParaNF == value) return; descricaoParaNF = value; OnPropertyChanged(nameof(DescricaoParaNF)); } }
+			public string FormaDeRemuneracao { get => formaDeRemuneracao; set { if (formaDeRemuneracao == value) return; formaDeRemuneracao = value; OnPropertyChanged(nameof(FormaDeRemuneracao)); } }
 			public decimal ValorTotal
 			{
 				get => valorTotal;
 				set
 				{
 					if (decimal.Equals(valorTotal, value)) return;
-					valorTotal = value; OnPropertyChanged(ValmetroPropertyName.ValorTotal);
+					valorTotal = value; OnPropertyChanged(nameof(ValorTotal));
 				}
 			}
-			public int DiaDeVencimento { get => diaDeVencimento; set { if (diaDeVencimento == value) return; diaDeVencimento = value; OnPropertyChanged(ValmetroPropertyName.DiaDeVencimento); } }
-			public DateTime? VencimentoPrimeiraFatura { get => vencimentoPrimeiraFatura; set { if (DateTime.Equals(vencimentoPrimeiraFatura, value)) return; vencimentoPrimeiraFatura = value; OnPropertyChanged(ValmetroPropertyName.VencimentoPrimeiraFatura); } }
-			public decimal Comissao { get => comissao; set { if (decimal.Equals(comissao, value)) return; comissao = value; OnPropertyChanged(ValmetroPropertyName.Comissao); } }
-			public int IdSacado { get => idSacado; set { if (idSacado == value) return; idSacado = value; OnPropertyChanged(ValmetroPropertyName.IdSacado); } }
-			public int IdContaDeReceita { get => idContaDeReceita; set { if (idContaDeReceita == value) return; idContaDeReceita = value; OnPropertyChanged(ValmetroPropertyName.IdContaDeReceita); } }
+			public int DiaDeVencimento { get => diaDeVencimento; set { if (diaDeVencimento == value) return; diaDeVencimento = value; OnPropertyChanged(nameof(DiaDeVencimento)); } }
+			public DateTime? VencimentoPrimeiraFatura { get => vencimentoPrimeiraFatura; set { if (DateTime.Equals(vencimentoPrimeiraFatura, value)) return; vencimentoPrimeiraFatura = value; OnPropertyChanged(nameof(VencimentoPrimeiraFatura)); } }
+			public decimal Comissao { get => comissao; set { if (decimal.Equals(comissao, value)) return; comissao = value; OnPropertyChanged(nameof(Comissao)); } }
+			public int IdSacado { get => idSacado; set { if (idSacado == value) return; idSacado = value; OnPropertyChanged(nameof(IdSacado)); } }
+			public int IdContaDeReceita { get => idContaDeReceita; set { if (idContaDeReceita == value) return; idContaDeReceita = value; OnPropertyChanged(nameof(IdContaDeReceita)); } }
 
 			public List<Parcela> Parcelas
 			{
@@ -133,7 +133,7 @@ namespace Domain.Servicos
 				{
 					if (Equals(parcelas, value)) return;
 					parcelas = value;
-					OnPropertyChanged(ValmetroPropertyName.Parcelas);
+					OnPropertyChanged(nameof(Parcelas));
 				}
 			}
 			public void AdicionaParcelas(IEnumerable<Parcela> parcelas)
@@ -173,25 +173,25 @@ namespace Domain.Servicos
 			string numeroDaNotaFiscal;
 			decimal valor;
 			int idSacado;
-			public int IdItem { get => idItem; set { if (idItem == value) return; idItem = value; OnPropertyChanged(ValmetroPropertyName.IdItem); } }
+			public int IdItem { get => idItem; set { if (idItem == value) return; idItem = value; OnPropertyChanged(nameof(IdItem)); } }
 			public DateTime DataDeVencimento
 			{
 				get => dataDeVencimento;
 				set
 				{
 					if (DateTime.Equals(dataDeVencimento, value)) return;
-					dataDeVencimento = value; OnPropertyChanged(ValmetroPropertyName.DataDeVencimento);
+					dataDeVencimento = value; OnPropertyChanged(nameof(DataDeVencimento));
 
 				}
 			}
-			public string Situacao { get => situacao; set { if (situacao == value) return; situacao = value; OnPropertyChanged(ValmetroPropertyName.Situacao); } }
+			public string Situacao { get => situacao; set { if (situacao == value) return; situacao = value; OnPropertyChanged(nameof(Situacao)); } }
 			public string NumeroDaNotaFiscal
 			{
 				get => numeroDaNotaFiscal;
 				set
 				{
 					if (numeroDaNotaFiscal == value) return;
-					numeroDaNotaFiscal = value; OnPropertyChanged(ValmetroPropertyName.NumeroDaNotaFiscal);
+					numeroDaNotaFiscal = value; OnPropertyChanged(nameof(NumeroDaNotaFiscal));
 
 				}
 			}
@@ -201,10 +201,10 @@ namespace Domain.Servicos
 				set
 				{
 					if (decimal.Equals(valor, value)) return;
-					valor = value; OnPropertyChanged(ValmetroPropertyName.Valor);
+					valor = value; OnPropertyChanged(nameof(Valor));
 				}
 			}
-			public int IdSacado { get => idSacado; set { if (idSacado == value) return; idSacado = value; OnPropertyChanged(ValmetroPropertyName.IdSacado); } }
+			public int IdSacado { get => idSacado; set { if (idSacado == value) return; idSacado = value; OnPropertyChanged(nameof(IdSacado)); } }
 		}
 
 		public void AdicionaItem(Item item)

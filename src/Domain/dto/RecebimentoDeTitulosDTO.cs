@@ -32,7 +32,7 @@ namespace Domain.dto
         }
 
         isConsolidado = value;
-        __n07f2e0d28ba9804aacadc75f(hz.IsConsolidado);
+        OnPropertyChanged(nameof(IsConsolidado));
       }
     }
 
@@ -54,7 +54,7 @@ namespace Domain.dto
         }
 
         recebimentos = value;
-        __n07f2e0d28ba9804aacadc75f(hz.Recebimentos);
+        OnPropertyChanged(nameof(Recebimentos));
       }
     }
 
@@ -76,7 +76,7 @@ namespace Domain.dto
         }
 
         titulosRecebidos = value;
-        __n07f2e0d28ba9804aacadc75f(hz.TitulosRecebidos);
+        OnPropertyChanged(nameof(TitulosRecebidos));
       }
     }
 
@@ -96,7 +96,7 @@ namespace Domain.dto
         }
 
         dataDeRecebimento = DateTime.SpecifyKind(value, DateTimeKind.Utc);
-        __n07f2e0d28ba9804aacadc75f(hz.DataDeRecebimento);
+        OnPropertyChanged(nameof(DataDeRecebimento));
       }
     }
 
@@ -118,7 +118,7 @@ namespace Domain.dto
         }
 
         idContaFavorecida = value;
-        __n07f2e0d28ba9804aacadc75f(hz.IdContaFavorecida);
+        OnPropertyChanged(nameof(IdContaFavorecida));
       }
     }
 
@@ -140,7 +140,7 @@ namespace Domain.dto
         }
 
         valorDaMovimentacaoFinanceira = value;
-        __n07f2e0d28ba9804aacadc75f(hz.ValorDaMovimentacaoFinanceira);
+        OnPropertyChanged(nameof(ValorDaMovimentacaoFinanceira));
       }
     }
 
@@ -162,7 +162,7 @@ namespace Domain.dto
         }
 
         numeroDoDocumentoBancario = value;
-        __n07f2e0d28ba9804aacadc75f(hz.NumeroDoDocumentoBancario);
+        OnPropertyChanged(nameof(NumeroDoDocumentoBancario));
       }
     }
 
@@ -184,7 +184,7 @@ namespace Domain.dto
         }
 
         numeroDoCheque = value;
-        __n07f2e0d28ba9804aacadc75f(hz.NumeroDoCheque);
+        OnPropertyChanged(nameof(NumeroDoCheque));
       }
     }
 
@@ -206,7 +206,7 @@ namespace Domain.dto
         }
 
         valorPrincipal = value;
-        __n07f2e0d28ba9804aacadc75f(hz.ValorPrincipal);
+        OnPropertyChanged(nameof(ValorPrincipal));
       }
     }
 
@@ -228,7 +228,7 @@ namespace Domain.dto
         }
 
         valorDosDescontos = value;
-        __n07f2e0d28ba9804aacadc75f(hz.ValorDosDescontos);
+        OnPropertyChanged(nameof(ValorDosDescontos));
       }
     }
 
@@ -250,7 +250,7 @@ namespace Domain.dto
         }
 
         valorDaMulta = value;
-        __n07f2e0d28ba9804aacadc75f(hz.ValorDaMulta);
+        OnPropertyChanged(nameof(ValorDaMulta));
       }
     }
 
@@ -272,7 +272,7 @@ namespace Domain.dto
         }
 
         valorDosJuros = value;
-        __n07f2e0d28ba9804aacadc75f(hz.ValorDosJuros);
+        OnPropertyChanged(nameof(ValorDosJuros));
       }
     }
 
@@ -294,7 +294,7 @@ namespace Domain.dto
         }
 
         valorDeOutrosAcrescimos = value;
-        __n07f2e0d28ba9804aacadc75f(hz.ValorDeOutrosAcrescimos);
+        OnPropertyChanged(nameof(ValorDeOutrosAcrescimos));
       }
     }
 
@@ -316,7 +316,7 @@ namespace Domain.dto
         }
 
         valorDaVariacaoCambial = value;
-        __n07f2e0d28ba9804aacadc75f(hz.ValorDaVariacaoCambial);
+        OnPropertyChanged(nameof(ValorDaVariacaoCambial));
       }
     }
 
@@ -338,7 +338,7 @@ namespace Domain.dto
         }
 
         valorParaRecebimento = value;
-        __n07f2e0d28ba9804aacadc75f(hz.ValorParaRecebimento);
+        OnPropertyChanged(nameof(ValorParaRecebimento));
       }
     }
 
@@ -360,7 +360,7 @@ namespace Domain.dto
         }
 
         numeroDaLiquidacao = value;
-        __n07f2e0d28ba9804aacadc75f(hz.NumeroDaLiquidacao);
+        OnPropertyChanged(nameof(NumeroDaLiquidacao));
       }
     }
 
@@ -382,7 +382,7 @@ namespace Domain.dto
         }
 
         numeroDaDotacao = value;
-        __n07f2e0d28ba9804aacadc75f(hz.NumeroDaDotacao);
+        OnPropertyChanged(nameof(NumeroDaDotacao));
       }
     }
 
@@ -404,7 +404,7 @@ namespace Domain.dto
         }
 
         classificacaoDesconto = value;
-        __n07f2e0d28ba9804aacadc75f(hz.ClassificacaoDesconto);
+        OnPropertyChanged(nameof(ClassificacaoDesconto));
       }
     }
 
@@ -426,7 +426,7 @@ namespace Domain.dto
         }
 
         classificacaoMulta = value;
-        __n07f2e0d28ba9804aacadc75f(hz.ClassificacaoMulta);
+        OnPropertyChanged(nameof(ClassificacaoMulta));
       }
     }
 
@@ -448,7 +448,7 @@ namespace Domain.dto
         }
 
         classificacaoJuros = value;
-        __n07f2e0d28ba9804aacadc75f(hz.ClassificacaoJuros);
+        OnPropertyChanged(nameof(ClassificacaoJuros));
       }
     }
 
@@ -470,7 +470,7 @@ namespace Domain.dto
         }
 
         classificacaoOutrosAcrescimos = value;
-        __n07f2e0d28ba9804aacadc75f(hz.ClassificacaoOutrosAcrescimos);
+        OnPropertyChanged(nameof(ClassificacaoOutrosAcrescimos));
       }
     }
 
@@ -492,7 +492,7 @@ namespace Domain.dto
         }
 
         classificacaoVariacaoCambial = value;
-        __n07f2e0d28ba9804aacadc75f(hz.ClassificacaoVariacaoCambial);
+        OnPropertyChanged(nameof(ClassificacaoVariacaoCambial));
       }
     }
 
@@ -629,7 +629,7 @@ namespace Domain.dto
           }
 
           referencia = value;
-          __n07f2e0d28ba9804aacadc75f(hz.Referencia);
+          OnPropertyChanged(nameof(Referencia));
         }
       }
 
@@ -651,7 +651,7 @@ namespace Domain.dto
           }
 
           idConta = value;
-          __n07f2e0d28ba9804aacadc75f(hz.IdConta);
+          OnPropertyChanged(nameof(IdConta));
         }
       }
 
@@ -673,7 +673,7 @@ namespace Domain.dto
           }
 
           codigoReduzidoDaConta = value;
-          __n07f2e0d28ba9804aacadc75f(hz.CodigoReduzidoDaConta);
+          OnPropertyChanged(nameof(CodigoReduzidoDaConta));
         }
       }
 
@@ -695,7 +695,7 @@ namespace Domain.dto
           }
 
           nomeDaConta = value;
-          __n07f2e0d28ba9804aacadc75f(hz.NomeDaConta);
+          OnPropertyChanged(nameof(NomeDaConta));
         }
       }
 
@@ -717,7 +717,7 @@ namespace Domain.dto
           }
 
           exigeUnidadeDeNegocio = value;
-          __n07f2e0d28ba9804aacadc75f(hz.ExigeUnidadeDeNegocio);
+          OnPropertyChanged(nameof(ExigeUnidadeDeNegocio));
         }
       }
 
@@ -739,7 +739,7 @@ namespace Domain.dto
           }
 
           exigeCentroDeCustos = value;
-          __n07f2e0d28ba9804aacadc75f(hz.ExigeCentroDeCustos);
+          OnPropertyChanged(nameof(ExigeCentroDeCustos));
         }
       }
 
@@ -761,7 +761,7 @@ namespace Domain.dto
           }
 
           idUnidadeDeNegocio = value;
-          __n07f2e0d28ba9804aacadc75f(hz.IdUnidadeDeNegocio);
+          OnPropertyChanged(nameof(IdUnidadeDeNegocio));
         }
       }
 
@@ -783,7 +783,7 @@ namespace Domain.dto
           }
 
           nomeDaUnidadeDeNegocio = value;
-          __n07f2e0d28ba9804aacadc75f(hz.NomeDaUnidadeDeNegocio);
+          OnPropertyChanged(nameof(NomeDaUnidadeDeNegocio));
         }
       }
 
@@ -805,7 +805,7 @@ namespace Domain.dto
           }
 
           idCentroDeCusto = value;
-          __n07f2e0d28ba9804aacadc75f(hz.IdCentroDeCusto);
+          OnPropertyChanged(nameof(IdCentroDeCusto));
         }
       }
 
@@ -827,7 +827,7 @@ namespace Domain.dto
           }
 
           nomeDoCentroDeCusto = value;
-          __n07f2e0d28ba9804aacadc75f(hz.NomeDoCentroDeCusto);
+          OnPropertyChanged(nameof(NomeDoCentroDeCusto));
         }
       }
 

@@ -56,7 +56,7 @@ namespace Domain.Racoes
 					return;
 				}
 				id = value;
-				Notifica(Propriedade.Id);
+				OnPropertyChanged(nameof(Id));
 			}
 		}
 
@@ -76,7 +76,7 @@ namespace Domain.Racoes
 					return;
 				}
 				timeStamp = value;
-				Notifica(Propriedade.TimeStamp);
+				OnPropertyChanged(nameof(TimeStamp));
 			}
 		}
 
@@ -96,7 +96,7 @@ namespace Domain.Racoes
 					return;
 				}
 				nome = value; 
-				Notifica(Propriedade.Nome);
+				OnPropertyChanged(nameof(Nome));
 			}
 		}
 
@@ -116,7 +116,7 @@ namespace Domain.Racoes
 					return;
 				}
 				idUnidadeDeNegocio = value;
-				Notifica(Propriedade.IdUnidadeDeNegocio);
+				OnPropertyChanged(nameof(IdUnidadeDeNegocio));
 			}
 		}
 
@@ -136,8 +136,8 @@ namespace Domain.Racoes
 					return;
 				}
 				idLocalDeArmazenagem = value;
-				Notifica(Propriedade.LocalDeArmazenagem);
-				Notifica(Propriedade.IdLocalDeArmazenagem);
+				OnPropertyChanged(nameof(LocalDeArmazenagem));
+				OnPropertyChanged(nameof(IdLocalDeArmazenagem));
 				localDeArmazenagem = null;
 			}
 		}
@@ -158,8 +158,8 @@ namespace Domain.Racoes
 					return;
 				}
 				situacao = value;
-				Notifica(Propriedade.IsAtiva);
-				Notifica(Propriedade.Situacao);
+				OnPropertyChanged(nameof(IsAtiva));
+				OnPropertyChanged(nameof(Situacao));
 			}
 		}
 

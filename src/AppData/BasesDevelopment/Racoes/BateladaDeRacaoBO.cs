@@ -51,7 +51,7 @@ namespace Domain.Racoes
 					return;
 				}
 				numeroDaBatelada = value;
-				Notifica(Propriedade.NumeroDaBatelada);
+				OnPropertyChanged(nameof(NumeroDaBatelada));
 			}
 		}
 
@@ -71,8 +71,8 @@ namespace Domain.Racoes
 					return;
 				}
 				dataDeProducao = value;
-				Notifica(Propriedade.AnoAgricola);
-				Notifica(Propriedade.DataDeProducao);
+				OnPropertyChanged(nameof(AnoAgricola));
+				OnPropertyChanged(nameof(DataDeProducao));
 				anoAgricola = null;
 			}
 		}
@@ -93,8 +93,8 @@ namespace Domain.Racoes
 					return;
 				}
 				idItemDeEstoque = value;
-				Notifica(Propriedade.ItemDeEstoque);
-				Notifica(Propriedade.IdItemDeEstoque);
+				OnPropertyChanged(nameof(ItemDeEstoque));
+				OnPropertyChanged(nameof(IdItemDeEstoque));
 				itemDeEstoque = null;
 			}
 		}
@@ -115,7 +115,7 @@ namespace Domain.Racoes
 					return;
 				}
 				isAvulsa = value;
-				Notifica(Propriedade.IsAvulsa);
+				OnPropertyChanged(nameof(IsAvulsa));
 			}
 		}
 
@@ -135,7 +135,7 @@ namespace Domain.Racoes
 					return;
 				}
 				observacoes = value;
-				Notifica(Propriedade.Observacoes);
+				OnPropertyChanged(nameof(Observacoes));
 			}
 		}
 
@@ -155,7 +155,7 @@ namespace Domain.Racoes
 					return;
 				}
 				quantidadeAProduzir = value;
-				Notifica(Propriedade.QuantidadeAProduzir);
+				OnPropertyChanged(nameof(QuantidadeAProduzir));
 			}
 		}
 
@@ -175,7 +175,7 @@ namespace Domain.Racoes
 					return;
 				}
 				quantidadeProduzida = value;
-				Notifica(Propriedade.QuantidadeProduzida);
+				OnPropertyChanged(nameof(QuantidadeProduzida));
 			}
 		}
 
@@ -581,7 +581,7 @@ namespace Domain.Racoes
 						return;
 					}
 					idBatelada = value;
-					Notifica(Propriedade.IdBatelada);
+					OnPropertyChanged(nameof(IdBatelada));
 				}
 			}
 
@@ -601,7 +601,7 @@ namespace Domain.Racoes
 						return;
 					}
 					idItemDePedido = value;
-					Notifica(Propriedade.IdItemDePedido);
+					OnPropertyChanged(nameof(IdItemDePedido));
 				}
 			}
 
@@ -621,7 +621,7 @@ namespace Domain.Racoes
 						return;
 					}
 					quantidade = value;
-					Notifica(Propriedade.Quantidade);
+					OnPropertyChanged(nameof(Quantidade));
 				}
 			}
 

@@ -72,7 +72,7 @@ namespace Domain.Estoques
                     {
                         this.idLocalDeArmazenagem = value;
 
-                        this.NotifyPropertyChanged(NomeProp.IdLocalDeArmazenagem);
+                        this.OnPropertyChanged(nameof(IdLocalDeArmazenagem));
                     }
                 }
             }
@@ -85,7 +85,7 @@ namespace Domain.Estoques
                     {
                         this.idItemDeEstoque = value;
 
-                        this.NotifyPropertyChanged(NomeProp.IdItemDeEstoque);
+                        this.OnPropertyChanged(nameof(IdItemDeEstoque));
                     }
                 }
             }
@@ -98,7 +98,7 @@ namespace Domain.Estoques
                     {
                         this.numeroDoLote = value;
 
-                        this.NotifyPropertyChanged(NomeProp.NumeroDoLote);
+                        this.OnPropertyChanged(nameof(NumeroDoLote));
                     }
                 }
             }
@@ -111,7 +111,7 @@ namespace Domain.Estoques
                     {
                         this.idUsuario = value;
 
-                        this.NotifyPropertyChanged(NomeProp.IdUsuario);
+                        this.OnPropertyChanged(nameof(IdUsuario));
                     }
                 }
             }
@@ -124,8 +124,8 @@ namespace Domain.Estoques
                     {
                         this.origem = value;
 
-                        this.NotifyPropertyChanged(NomeProp.IsDevolucao);
-                        this.NotifyPropertyChanged(NomeProp.Origem);
+                        this.OnPropertyChanged(nameof(IsDevolucao));
+                        this.OnPropertyChanged(nameof(Origem));
                     }
                 }
             }
@@ -138,7 +138,7 @@ namespace Domain.Estoques
                     {
                         this.idOrigem = value;
 
-                        this.NotifyPropertyChanged(NomeProp.IdOrigem);
+                        this.OnPropertyChanged(nameof(IdOrigem));
                     }
                 }
             }
@@ -151,7 +151,7 @@ namespace Domain.Estoques
                     {
                         this.dataReferencia = value;
 
-                        this.NotifyPropertyChanged(NomeProp.DataReferencia);
+                        this.OnPropertyChanged(nameof(DataReferencia));
                     }
                 }
             }
@@ -164,7 +164,7 @@ namespace Domain.Estoques
                     {
                         this.dataEHora = value;
 
-                        this.NotifyPropertyChanged(NomeProp.DataEHora);
+                        this.OnPropertyChanged(nameof(DataEHora));
                     }
                 }
             }
@@ -177,8 +177,8 @@ namespace Domain.Estoques
                     {
                         this.natureza = value;
 
-                        this.NotifyPropertyChanged(NomeProp.IsDevolucao);
-                        this.NotifyPropertyChanged(NomeProp.Natureza);
+                        this.OnPropertyChanged(nameof(IsDevolucao));
+                        this.OnPropertyChanged(nameof(Natureza));
                     }
                 }
             }
@@ -191,7 +191,7 @@ namespace Domain.Estoques
                     {
                         this.historico = value;
 
-                        this.NotifyPropertyChanged(NomeProp.Historico);
+                        this.OnPropertyChanged(nameof(Historico));
                     }
                 }
             }
@@ -204,7 +204,7 @@ namespace Domain.Estoques
                     {
                         this.numeroDocumento = value;
 
-                        this.NotifyPropertyChanged(NomeProp.NumeroDocumento);
+                        this.OnPropertyChanged(nameof(NumeroDocumento));
                     }
                 }
             }
@@ -217,7 +217,7 @@ namespace Domain.Estoques
                     {
                         this.idUnidadeDeMedida = value;
 
-                        this.NotifyPropertyChanged(NomeProp.IdUnidadeDeMedida);
+                        this.OnPropertyChanged(nameof(IdUnidadeDeMedida));
                     }
                 }
             }
@@ -230,7 +230,7 @@ namespace Domain.Estoques
                     {
                         this.multiplo = value;
 
-                        this.NotifyPropertyChanged(NomeProp.Multiplo);
+                        this.OnPropertyChanged(nameof(Multiplo));
                     }
                 }
             }
@@ -243,7 +243,7 @@ namespace Domain.Estoques
                     {
                         this.numeroDeVolumes = value;
 
-                        this.NotifyPropertyChanged(NomeProp.NumeroDeVolumes);
+                        this.OnPropertyChanged(nameof(NumeroDeVolumes));
                     }
                 }
             }
@@ -256,7 +256,7 @@ namespace Domain.Estoques
                     {
                         this.idUnidadeDeVolume = value;
 
-                        this.NotifyPropertyChanged(NomeProp.IdUnidadeDeVolume);
+                        this.OnPropertyChanged(nameof(IdUnidadeDeVolume));
                     }
                 }
             }
@@ -269,7 +269,7 @@ namespace Domain.Estoques
                     {
                         this.idPesagem = value;
 
-                        this.NotifyPropertyChanged(NomeProp.IdPesagem);
+                        this.OnPropertyChanged(nameof(IdPesagem));
                     }
                 }
             }
@@ -282,7 +282,7 @@ namespace Domain.Estoques
                     {
                         this.quantidadeMovimento = value;
 
-                        this.NotifyPropertyChanged(NomeProp.QuantidadeMovimento);
+                        this.OnPropertyChanged(nameof(QuantidadeMovimento));
                     }
                 }
             }
@@ -295,7 +295,7 @@ namespace Domain.Estoques
                     {
                         this.valorMovimento = value;
 
-                        this.NotifyPropertyChanged(NomeProp.ValorMovimento);
+                        this.OnPropertyChanged(nameof(ValorMovimento));
                     }
                 }
             }
@@ -308,8 +308,8 @@ namespace Domain.Estoques
                     {
                         this.quantidadeSaldo = value;
 
-                        this.NotifyPropertyChanged(NomeProp.CustoMedio);
-                        this.NotifyPropertyChanged(NomeProp.QuantidadeSaldo);
+                        this.OnPropertyChanged(nameof(CustoMedio));
+                        this.OnPropertyChanged(nameof(QuantidadeSaldo));
                     }
                 }
             }
@@ -322,8 +322,8 @@ namespace Domain.Estoques
                     {
                         this.valorSaldo = value;
 
-                        this.NotifyPropertyChanged(NomeProp.CustoMedio);
-                        this.NotifyPropertyChanged(NomeProp.ValorSaldo);
+                        this.OnPropertyChanged(nameof(CustoMedio));
+                        this.OnPropertyChanged(nameof(ValorSaldo));
                     }
                 }
             }
@@ -345,7 +345,7 @@ namespace Domain.Estoques
                     {
                         this.valorOriginalMovimento = value;
 
-                        this.NotifyPropertyChanged(NomeProp.ValorOriginalMovimento);
+                        this.OnPropertyChanged(nameof(ValorOriginalMovimento));
                     }
                 }
             }
@@ -380,7 +380,7 @@ namespace Domain.Estoques
                 {
                     this.lockId = value;
 
-                    this.NotifyPropertyChanged(NomeProp.LockId);
+                    this.OnPropertyChanged(nameof(LockId));
                 }
             }
         }
@@ -392,9 +392,9 @@ namespace Domain.Estoques
                 if (this.idLocalDeArmazenagem != value)
                 {
                     this.idLocalDeArmazenagem = value;
-                    this.NotifyPropertyChanged(NomeProp.LocalDeArmazenagem);
-                    this.NotifyPropertyChanged(NomeProp.MovimentosDeEstoque);
-                    this.NotifyPropertyChanged(NomeProp.IdLocalDeArmazenagem);
+                    this.OnPropertyChanged(nameof(LocalDeArmazenagem));
+                    this.OnPropertyChanged(nameof(MovimentosDeEstoque));
+                    this.OnPropertyChanged(nameof(IdLocalDeArmazenagem));
                     this.localDeArmazenagem = null;
                 }
 			}
@@ -407,9 +407,9 @@ namespace Domain.Estoques
                 if (this.idItemDeEstoque != value)
                 {
                     this.idItemDeEstoque = value;
-                    this.NotifyPropertyChanged(NomeProp.ItemDeEstoque);
-                    this.NotifyPropertyChanged(NomeProp.MovimentosDeEstoque);
-                    this.NotifyPropertyChanged(NomeProp.IdItemDeEstoque);
+                    this.OnPropertyChanged(nameof(ItemDeEstoque));
+                    this.OnPropertyChanged(nameof(MovimentosDeEstoque));
+                    this.OnPropertyChanged(nameof(IdItemDeEstoque));
                     this.itemDeEstoque = null;
                 }
 			}
@@ -423,8 +423,8 @@ namespace Domain.Estoques
                 {
                     this.numeroDoLote = value;
 
-                    this.NotifyPropertyChanged(NomeProp.MovimentosDeEstoque);
-                    this.NotifyPropertyChanged(NomeProp.NumeroDoLote);
+                    this.OnPropertyChanged(nameof(MovimentosDeEstoque));
+                    this.OnPropertyChanged(nameof(NumeroDoLote));
                 }
             }
         }
@@ -437,7 +437,7 @@ namespace Domain.Estoques
                 {
                     this.dataInicial = value;
 
-                    this.NotifyPropertyChanged(NomeProp.DataInicial);
+                    this.OnPropertyChanged(nameof(DataInicial));
                 }
             }
         }
@@ -450,9 +450,9 @@ namespace Domain.Estoques
                 {
                     this.quantidadeInicial = value;
 
-                    this.NotifyPropertyChanged(NomeProp.CustoMedioInicial);
-                    this.NotifyPropertyChanged(NomeProp.UltimoCustoMedioDiferenteDeZero);
-                    this.NotifyPropertyChanged(NomeProp.QuantidadeInicial);
+                    this.OnPropertyChanged(nameof(CustoMedioInicial));
+                    this.OnPropertyChanged(nameof(UltimoCustoMedioDiferenteDeZero));
+                    this.OnPropertyChanged(nameof(QuantidadeInicial));
                 }
             }
         }
@@ -465,9 +465,9 @@ namespace Domain.Estoques
                 {
                     this.valorInicial = value;
 
-                    this.NotifyPropertyChanged(NomeProp.CustoMedioInicial);
-                    this.NotifyPropertyChanged(NomeProp.UltimoCustoMedioDiferenteDeZero);
-                    this.NotifyPropertyChanged(NomeProp.ValorInicial);
+                    this.OnPropertyChanged(nameof(CustoMedioInicial));
+                    this.OnPropertyChanged(nameof(UltimoCustoMedioDiferenteDeZero));
+                    this.OnPropertyChanged(nameof(ValorInicial));
                 }
             }
         }
@@ -542,9 +542,9 @@ namespace Domain.Estoques
                 {
                     this.itens = value;
 
-                    this.NotifyPropertyChanged(NomeProp.UltimoCustoMedioDiferenteDeZero);
-                    this.NotifyPropertyChanged(NomeProp.MovimentosDeEstoque);
-                    this.NotifyPropertyChanged(NomeProp.Itens);
+                    this.OnPropertyChanged(nameof(UltimoCustoMedioDiferenteDeZero));
+                    this.OnPropertyChanged(nameof(MovimentosDeEstoque));
+                    this.OnPropertyChanged(nameof(Itens));
                 }
             }
         }

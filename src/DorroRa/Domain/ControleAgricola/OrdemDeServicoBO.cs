@@ -61,8 +61,8 @@ namespace Domain.ControleAgricola
             {
                 if (this.idAnoAgricola == value) return;
                 this.idAnoAgricola = value;
-                onPropertyChanged(Atributos.AnoAgricola);
-                onPropertyChanged(Atributos.IdAnoAgricola);
+                OnPropertyChanged(nameof(AnoAgricola));
+                OnPropertyChanged(nameof(IdAnoAgricola));
                 this.anoAgricola = null;
             }
         }
@@ -74,7 +74,7 @@ namespace Domain.ControleAgricola
             {
                 if (string.Equals(this.safra, value, StringComparison.Ordinal)) return;
                 this.safra = value;
-                onPropertyChanged(Atributos.Safra);
+                OnPropertyChanged(nameof(Safra));
             }
         }
 
@@ -85,7 +85,7 @@ namespace Domain.ControleAgricola
             {
                 if (DateTime.Equals(this.dataDeEmissao, value)) return;
                 this.dataDeEmissao = value;
-                onPropertyChanged(Atributos.DataDeEmissao);
+                OnPropertyChanged(nameof(DataDeEmissao));
             }
         }
 
@@ -96,7 +96,7 @@ namespace Domain.ControleAgricola
             {
                 if (DateTime.Equals(this.dataExecucaoInicial, value)) return;
                 this.dataExecucaoInicial = value;
-                onPropertyChanged(Atributos.DataExecucaoInicial);
+                OnPropertyChanged(nameof(DataExecucaoInicial));
             }
         }
 
@@ -107,7 +107,7 @@ namespace Domain.ControleAgricola
             {
                 if (DateTime.Equals(this.dataExecucaoFinal, value)) return;
                 this.dataExecucaoFinal = value;
-                onPropertyChanged(Atributos.DataExecucaoFinal);
+                OnPropertyChanged(nameof(DataExecucaoFinal));
             }
         }
 
@@ -118,7 +118,7 @@ namespace Domain.ControleAgricola
             {
                 if (this.idUsuario == value) return;
                 this.idUsuario = value;
-                onPropertyChanged(Atributos.IdUsuario);
+                OnPropertyChanged(nameof(IdUsuario));
             }
         }
 
@@ -129,7 +129,7 @@ namespace Domain.ControleAgricola
             {
                 if (this.idFazenda == value) return;
                 this.idFazenda = value;
-                onPropertyChanged(Atributos.IdFazenda);
+                OnPropertyChanged(nameof(IdFazenda));
             }
         }
 
@@ -140,8 +140,8 @@ namespace Domain.ControleAgricola
             {
                 if (this.idOperacaoAgricola == value) return;
                 this.idOperacaoAgricola = value;
-                onPropertyChanged(Atributos.Operacao);
-                onPropertyChanged(Atributos.IdOperacaoAgricola);
+                OnPropertyChanged(nameof(Operacao));
+                OnPropertyChanged(nameof(IdOperacaoAgricola));
                 this.operacao = null;
             }
         }
@@ -153,8 +153,8 @@ namespace Domain.ControleAgricola
             {
                 if (this.idCultura == value) return;
                 this.idCultura = value;
-                onPropertyChanged(Atributos.Cultura);
-                onPropertyChanged(Atributos.IdCultura);
+                OnPropertyChanged(nameof(Cultura));
+                OnPropertyChanged(nameof(IdCultura));
                 this.cultura = null;
             }
         }
@@ -166,7 +166,7 @@ namespace Domain.ControleAgricola
             {
                 if (string.Equals(this.situacao, value, StringComparison.Ordinal)) return;
                 this.situacao = value;
-                onPropertyChanged(Atributos.Situacao);
+                OnPropertyChanged(nameof(Situacao));
             }
         }
 
@@ -177,7 +177,7 @@ namespace Domain.ControleAgricola
             {
                 if (this.quantidadeDeLavouras == value) return;
                 this.quantidadeDeLavouras = value;
-                onPropertyChanged(Atributos.QuantidadeDeLavouras);
+                OnPropertyChanged(nameof(QuantidadeDeLavouras));
             }
         }
 
@@ -188,8 +188,8 @@ namespace Domain.ControleAgricola
             {
                 if (decimal.Equals(this.areaTotal, value)) return;
                 this.areaTotal = value;
-                onPropertyChanged(Atributos.Balanco);
-                onPropertyChanged(Atributos.AreaTotal);
+                OnPropertyChanged(nameof(Balanco));
+                OnPropertyChanged(nameof(AreaTotal));
             }
         }
 
@@ -200,7 +200,7 @@ namespace Domain.ControleAgricola
             {
                 if (string.Equals(this.observacao, value, StringComparison.Ordinal)) return;
                 this.observacao = value;
-                onPropertyChanged(Atributos.Observacao);
+                OnPropertyChanged(nameof(Observacao));
             }
         }
 
@@ -211,7 +211,7 @@ namespace Domain.ControleAgricola
             {
                 if (string.Equals(this.numero, value, StringComparison.Ordinal)) return;
                 this.numero = value;
-                onPropertyChanged(Atributos.Numero);
+                OnPropertyChanged(nameof(Numero));
             }
         }
 
@@ -222,7 +222,7 @@ namespace Domain.ControleAgricola
             {
                 if (Nullable.Equals(this.valorPorHa, value)) return;
                 this.valorPorHa = value;
-                onPropertyChanged(Atributos.ValorPorHa);
+                OnPropertyChanged(nameof(ValorPorHa));
             }
         }
 
@@ -233,7 +233,7 @@ namespace Domain.ControleAgricola
             {
                 if (Nullable.Equals(this.dataLiquidacao, value)) return;
                 this.dataLiquidacao = value;
-                onPropertyChanged(Atributos.DataLiquidacao);
+                OnPropertyChanged(nameof(DataLiquidacao));
             }
         }
 
@@ -244,7 +244,7 @@ namespace Domain.ControleAgricola
             {
                 if (Nullable.Equals(this.dataCancelamento, value)) return;
                 this.dataCancelamento = value;
-                onPropertyChanged(Atributos.DataCancelamento);
+                OnPropertyChanged(nameof(DataCancelamento));
             }
         }
 
@@ -255,7 +255,7 @@ namespace Domain.ControleAgricola
             {
                 if (string.Equals(this.motivoCancelamento, value, StringComparison.Ordinal)) return;
                 this.motivoCancelamento = value;
-                onPropertyChanged(Atributos.MotivoCancelamento);
+                OnPropertyChanged(nameof(MotivoCancelamento));
             }
         }
 
@@ -266,7 +266,7 @@ namespace Domain.ControleAgricola
             {
                 if (Nullable.Equals(this.idContratoDeServico, value)) return;
                 this.idContratoDeServico = value;
-                onPropertyChanged(Atributos.IdContratoDeServico);
+                OnPropertyChanged(nameof(IdContratoDeServico));
                 this.contratoDeServico = null;
             }
         }
@@ -278,7 +278,7 @@ namespace Domain.ControleAgricola
             {
                 if (Nullable.Equals(this.idRequisicaoDeMaterial, value)) return;
                 this.idRequisicaoDeMaterial = value;
-                onPropertyChanged(Atributos.IdRequisicaoDeMaterial);
+                OnPropertyChanged(nameof(IdRequisicaoDeMaterial));
             }
         }
 
@@ -289,7 +289,7 @@ namespace Domain.ControleAgricola
             {
                 if (Nullable.Equals(this.idAutorizacaoDePagamento, value)) return;
                 this.idAutorizacaoDePagamento = value;
-                onPropertyChanged(Atributos.IdAutorizacaoDePagamento);
+                OnPropertyChanged(nameof(IdAutorizacaoDePagamento));
             }
         }
 
@@ -300,7 +300,7 @@ namespace Domain.ControleAgricola
             {
                 if (this.vazao == value) return;
                 this.vazao = value;
-                onPropertyChanged(Atributos.Vazao);
+                OnPropertyChanged(nameof(Vazao));
             }
         }
 
@@ -311,7 +311,7 @@ namespace Domain.ControleAgricola
             {
                 if (this.capacidadeDoTanque == value) return;
                 this.capacidadeDoTanque = value;
-                onPropertyChanged(Atributos.CapacidadeDoTanque);
+                OnPropertyChanged(nameof(CapacidadeDoTanque));
             }
         }
 
@@ -322,7 +322,7 @@ namespace Domain.ControleAgricola
             {
                 if (decimal.Equals(this.numeroDeTanques, value)) return;
                 this.numeroDeTanques = value;
-                onPropertyChanged(Atributos.NumeroDeTanques);
+                OnPropertyChanged(nameof(NumeroDeTanques));
             }
         }
 
@@ -333,7 +333,7 @@ namespace Domain.ControleAgricola
             {
                 if (Nullable.Equals(this.umidadeRelativa, value)) return;
                 this.umidadeRelativa = value;
-                onPropertyChanged(Atributos.UmidadeRelativa);
+                OnPropertyChanged(nameof(UmidadeRelativa));
             }
         }
 
@@ -344,7 +344,7 @@ namespace Domain.ControleAgricola
             {
                 if (Nullable.Equals(this.temperatura, value)) return;
                 this.temperatura = value;
-                onPropertyChanged(Atributos.Temperatura);
+                OnPropertyChanged(nameof(Temperatura));
             }
         }
 
@@ -355,7 +355,7 @@ namespace Domain.ControleAgricola
             {
                 if (Nullable.Equals(this.velocidadeDoVento, value)) return;
                 this.velocidadeDoVento = value;
-                onPropertyChanged(Atributos.VelocidadeDoVento);
+                OnPropertyChanged(nameof(VelocidadeDoVento));
             }
         }
 
@@ -366,7 +366,7 @@ namespace Domain.ControleAgricola
             {
                 if (Nullable.Equals(this.quantidadeDeAgua, value)) return;
                 this.quantidadeDeAgua = value;
-                onPropertyChanged(Atributos.QuantidadeDeAgua);
+                OnPropertyChanged(nameof(QuantidadeDeAgua));
             }
         }
 
@@ -1292,7 +1292,7 @@ namespace Domain.ControleAgricola
                 {
                     if (this.idOrdemDeServico == value) return;
                     this.idOrdemDeServico = value;
-                    onPropertyChanged(Atributos.IdOrdemDeServico);
+                    OnPropertyChanged(nameof(IdOrdemDeServico));
                 }
             }
 
@@ -1303,7 +1303,7 @@ namespace Domain.ControleAgricola
                 {
                     if (sequencia == value) return;
                     sequencia = value;
-                    onPropertyChanged(Atributos.Sequencia);
+                    OnPropertyChanged(nameof(Sequencia));
                 }
             }
 
@@ -1314,8 +1314,8 @@ namespace Domain.ControleAgricola
                 {
                     if (this.idLavoura == value) return;
                     this.idLavoura = value;
-                    onPropertyChanged(Atributos.Lavoura);
-                    onPropertyChanged(Atributos.IdLavoura);
+                    OnPropertyChanged(nameof(Lavoura));
+                    OnPropertyChanged(nameof(IdLavoura));
                 }
             }
 
@@ -1326,7 +1326,7 @@ namespace Domain.ControleAgricola
                 {
                     if (decimal.Equals(this.area, value)) return;
                     this.area = value;
-                    onPropertyChanged(Atributos.Area);
+                    OnPropertyChanged(nameof(Area));
                 }
             }
 
@@ -1390,7 +1390,7 @@ namespace Domain.ControleAgricola
                 {
                     if (this.idOrdemDeServico == value) return;
                     this.idOrdemDeServico = value;
-                    onPropertyChanged(Atributos.IdOrdemDeServico);
+                    OnPropertyChanged(nameof(IdOrdemDeServico));
                 }
             }
 
@@ -1401,8 +1401,8 @@ namespace Domain.ControleAgricola
                 {
                     if (this.idItemDeEstoque == value) return;
                     this.idItemDeEstoque = value;
-                    onPropertyChanged(Atributos.ItemDeEstoque);
-                    onPropertyChanged(Atributos.IdItemDeEstoque);
+                    OnPropertyChanged(nameof(ItemDeEstoque));
+                    OnPropertyChanged(nameof(IdItemDeEstoque));
                 }
             }
 
@@ -1413,7 +1413,7 @@ namespace Domain.ControleAgricola
                 {
                     if (decimal.Equals(this.dose, value)) return;
                     this.dose = value;
-                    onPropertyChanged(Atributos.Dose);
+                    OnPropertyChanged(nameof(Dose));
                 }
             }
 
@@ -1424,8 +1424,8 @@ namespace Domain.ControleAgricola
                 {
                     if (decimal.Equals(this.quantidadeTotal, value)) return;
                     this.quantidadeTotal = value;
-                    onPropertyChanged(Atributos.SaldoARetirar);
-                    onPropertyChanged(Atributos.QuantidadeTotal);
+                    OnPropertyChanged(nameof(SaldoARetirar));
+                    OnPropertyChanged(nameof(QuantidadeTotal));
                 }
             }
 
@@ -1436,7 +1436,7 @@ namespace Domain.ControleAgricola
                 {
                     if (decimal.Equals(this.dosePorTanque, value)) return;
                     this.dosePorTanque = value;
-                    onPropertyChanged(Atributos.DosePorTanque);
+                    OnPropertyChanged(nameof(DosePorTanque));
                 }
             }
 
@@ -1447,8 +1447,8 @@ namespace Domain.ControleAgricola
                 {
                     if (decimal.Equals(this.quantidadeRetirada, value)) return;
                     this.quantidadeRetirada = value;
-                    onPropertyChanged(Atributos.SaldoARetirar);
-                    onPropertyChanged(Atributos.QuantidadeRetirada);
+                    OnPropertyChanged(nameof(SaldoARetirar));
+                    OnPropertyChanged(nameof(QuantidadeRetirada));
                 }
             }
 
@@ -1459,8 +1459,8 @@ namespace Domain.ControleAgricola
                 {
                     if (decimal.Equals(this.quantidadeDevolvida, value)) return;
                     this.quantidadeDevolvida = value;
-                    onPropertyChanged(Atributos.SaldoARetirar);
-                    onPropertyChanged(Atributos.QuantidadeDevolvida);
+                    OnPropertyChanged(nameof(SaldoARetirar));
+                    OnPropertyChanged(nameof(QuantidadeDevolvida));
                 }
             }
 
@@ -1471,7 +1471,7 @@ namespace Domain.ControleAgricola
                 {
                     if (decimal.Equals(this.valorRetirado, value)) return;
                     this.valorRetirado = value;
-                    onPropertyChanged(Atributos.ValorRetirado);
+                    OnPropertyChanged(nameof(ValorRetirado));
                 }
             }
 
@@ -1482,7 +1482,7 @@ namespace Domain.ControleAgricola
                 {
                     if (decimal.Equals(this.valorDevolvido, value)) return;
                     this.valorDevolvido = value;
-                    onPropertyChanged(Atributos.ValorDevolvido);
+                    OnPropertyChanged(nameof(ValorDevolvido));
                 }
             }
 
@@ -1543,7 +1543,7 @@ namespace Domain.ControleAgricola
                 {
                     if (this.idOrdemDeServico == value) return;
                     this.idOrdemDeServico = value;
-                    onPropertyChanged(Atributos.IdOrdemDeServico);
+                    OnPropertyChanged(nameof(IdOrdemDeServico));
                 }
             }
             public int IdItemDeImobilizado
@@ -1553,7 +1553,7 @@ namespace Domain.ControleAgricola
                 {
                     if (this.idItemDeImobilizado == value) return;
                     this.idItemDeImobilizado = value;
-                    onPropertyChanged(Atributos.IdItemDeImobilizado);
+                    OnPropertyChanged(nameof(IdItemDeImobilizado));
                 }
             }
             
@@ -1597,7 +1597,7 @@ namespace Domain.ControleAgricola
                 {
                     if (this.idOrdemDeServico == value) return;
                     this.idOrdemDeServico = value;
-                    onPropertyChanged(Atributos.IdOrdemDeServico);
+                    OnPropertyChanged(nameof(IdOrdemDeServico));
                 }
             }
 
@@ -1608,8 +1608,8 @@ namespace Domain.ControleAgricola
                 {
                     if (this.idOperador == value) return;
                     this.idOperador = value;
-                    onPropertyChanged(Atributos.CadastroDoOperador);
-                    onPropertyChanged(Atributos.IdOperador);
+                    OnPropertyChanged(nameof(CadastroDoOperador));
+                    OnPropertyChanged(nameof(IdOperador));
                     this.cadastroDoOperador = null;
                 }
             }
@@ -1684,7 +1684,7 @@ namespace Domain.ControleAgricola
                 {
                     if (this.idOrdemDeServico == value) return;
                     this.idOrdemDeServico = value;
-                    onPropertyChanged(Atributos.IdOrdemDeServico);
+                    OnPropertyChanged(nameof(IdOrdemDeServico));
                 }
             }
 
@@ -1695,7 +1695,7 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.dataEHoraInicio, value)) return;
                     this.dataEHoraInicio = value;
-                    onPropertyChanged(Atributos.DataEHoraInicio);
+                    OnPropertyChanged(nameof(DataEHoraInicio));
                 }
             }
 
@@ -1706,7 +1706,7 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.dataEHoraTermino, value)) return;
                     this.dataEHoraTermino = value;
-                    onPropertyChanged(Atributos.DataEHoraTermino);
+                    OnPropertyChanged(nameof(DataEHoraTermino));
                 }
             }
 
@@ -1717,7 +1717,7 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.idLavoura, value)) return;
                     this.idLavoura = value;
-                    onPropertyChanged(Atributos.IdLavoura);
+                    OnPropertyChanged(nameof(IdLavoura));
                 }
             }
 
@@ -1728,7 +1728,7 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.idOperador, value)) return;
                     this.idOperador = value;
-                    onPropertyChanged(Atributos.IdOperador);
+                    OnPropertyChanged(nameof(IdOperador));
                 }
             }
 
@@ -1739,8 +1739,8 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.idMaquina, value)) return;
                     this.idMaquina = value;
-                    onPropertyChanged(Atributos.MaquinaDoApontamento);
-                    onPropertyChanged(Atributos.IdMaquina);
+                    OnPropertyChanged(nameof(MaquinaDoApontamento));
+                    OnPropertyChanged(nameof(IdMaquina));
                     this.maquinaDoApontamento = null;
                 }
             }
@@ -1752,7 +1752,7 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.idImplemento1, value)) return;
                     this.idImplemento1 = value;
-                    onPropertyChanged(Atributos.IdImplemento1);
+                    OnPropertyChanged(nameof(IdImplemento1));
                 }
             }
 
@@ -1763,7 +1763,7 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.idImplemento2, value)) return;
                     this.idImplemento2 = value;
-                    onPropertyChanged(Atributos.IdImplemento2);
+                    OnPropertyChanged(nameof(IdImplemento2));
                 }
             }
 
@@ -1774,7 +1774,7 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.horimetroInicial, value)) return;
                     this.horimetroInicial = value;
-                    onPropertyChanged(Atributos.HorimetroInicial);
+                    OnPropertyChanged(nameof(HorimetroInicial));
                 }
             }
 
@@ -1785,7 +1785,7 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.horimetroFinal, value)) return;
                     this.horimetroFinal = value;
-                    onPropertyChanged(Atributos.HorimetroFinal);
+                    OnPropertyChanged(nameof(HorimetroFinal));
                 }
             }
 
@@ -1796,7 +1796,7 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.horasTrabalhadas, value)) return;
                     this.horasTrabalhadas = value;
-                    onPropertyChanged(Atributos.HorasTrabalhadas);
+                    OnPropertyChanged(nameof(HorasTrabalhadas));
                 }
             }
 
@@ -1807,7 +1807,7 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.areaRealizada, value)) return;
                     this.areaRealizada = value;
-                    onPropertyChanged(Atributos.AreaRealizada);
+                    OnPropertyChanged(nameof(AreaRealizada));
                 }
             }
 
@@ -1818,7 +1818,7 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.percentagemRealizada, value)) return;
                     this.percentagemRealizada = value;
-                    onPropertyChanged(Atributos.PercentagemRealizada);
+                    OnPropertyChanged(nameof(PercentagemRealizada));
                 }
             }
 
@@ -1829,8 +1829,8 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.idCombustivel, value)) return;
                     this.idCombustivel = value;
-                    onPropertyChanged(Atributos.Combustivel);
-                    onPropertyChanged(Atributos.IdCombustivel);
+                    OnPropertyChanged(nameof(Combustivel));
+                    OnPropertyChanged(nameof(IdCombustivel));
                     this.combustivel = null;
                 }
             }
@@ -1842,7 +1842,7 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.idLocalDeAbastecimento, value)) return;
                     this.idLocalDeAbastecimento = value;
-                    onPropertyChanged(Atributos.IdLocalDeAbastecimento);
+                    OnPropertyChanged(nameof(IdLocalDeAbastecimento));
                 }
             }
 
@@ -1853,7 +1853,7 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.quantidadeDeCombustivel, value)) return;
                     this.quantidadeDeCombustivel = value;
-                    onPropertyChanged(Atributos.QuantidadeDeCombustivel);
+                    OnPropertyChanged(nameof(QuantidadeDeCombustivel));
                 }
             }
 
@@ -1864,7 +1864,7 @@ namespace Domain.ControleAgricola
                 {
                     if (string.Equals(this.observacoes, value, StringComparison.Ordinal)) return;
                     this.observacoes = value;
-                    onPropertyChanged(Atributos.Observacoes);
+                    OnPropertyChanged(nameof(Observacoes));
                 }
             }
 

@@ -25,7 +25,7 @@ namespace Domain.ContabilidadeGerencial
                     return;
 
                 idEmpresa = value;
-                BasicPropertyChanged(Property.IdEmpresa);
+                OnPropertyChanged(nameof(IdEmpresa));
             }
         }
 
@@ -38,9 +38,9 @@ namespace Domain.ContabilidadeGerencial
                     return;
 
                 idAnoAgricola = value;
-                BasicPropertyChanged(Property.AnoAgricola);
-                BasicPropertyChanged(Property.Cultura);
-                BasicPropertyChanged(Property.IdAnoAgricola);
+                OnPropertyChanged(nameof(AnoAgricola));
+                OnPropertyChanged(nameof(Cultura));
+                OnPropertyChanged(nameof(IdAnoAgricola));
                 anoAgricola = null;
             }
         }
@@ -54,8 +54,8 @@ namespace Domain.ContabilidadeGerencial
                     return;
 
                 idCultura = value;
-                BasicPropertyChanged(Property.Cultura);
-                BasicPropertyChanged(Property.IdCultura);
+                OnPropertyChanged(nameof(Cultura));
+                OnPropertyChanged(nameof(IdCultura));
                 cultura = null;
             }
         }

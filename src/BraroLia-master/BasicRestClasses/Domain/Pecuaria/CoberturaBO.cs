@@ -22,7 +22,7 @@ namespace Domain.Pecuaria
             {
                 if (idAnimal == value) return;
                 idAnimal = value;
-                NotifyPropertyChanged(CoberturaPropertyNames.IdAnimal);
+                OnPropertyChanged(nameof(IdAnimal));
             }
         }
 	    /// <summary>
@@ -35,7 +35,7 @@ namespace Domain.Pecuaria
             {
                 if (System.DateTime.Equals(dataDaCobertura, value)) return;
                 dataDaCobertura = value;
-                NotifyPropertyChanged(CoberturaPropertyNames.DataDaCobertura);
+                OnPropertyChanged(nameof(DataDaCobertura));
             }
         }
 	    /// <summary>
@@ -48,7 +48,7 @@ namespace Domain.Pecuaria
             {
                 if (System.String.Equals(nomeDoTouro, value, System.StringComparison.Ordinal)) return;
                 nomeDoTouro = value;
-                NotifyPropertyChanged(CoberturaPropertyNames.NomeDoTouro);
+                OnPropertyChanged(nameof(NomeDoTouro));
             }
         }
 	    /// <summary>
@@ -61,7 +61,7 @@ namespace Domain.Pecuaria
             {
                 if (System.Nullable.Equals(idPesagemVacinacao, value)) return;
                 idPesagemVacinacao = value;
-                NotifyPropertyChanged(CoberturaPropertyNames.IdPesagemVacinacao);
+                OnPropertyChanged(nameof(IdPesagemVacinacao));
             }
         }
 	}

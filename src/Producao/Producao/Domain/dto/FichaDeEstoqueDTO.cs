@@ -29,7 +29,7 @@ namespace Domain.dto
                         (DateTime?)DateTime.SpecifyKind(value.Value, DateTimeKind.Utc) :
                         null;
 
-                    Notificar(() => DataInicial);
+                    OnPropertyChanged(nameof(DataInicial));
                 }
             }
 
@@ -50,7 +50,7 @@ namespace Domain.dto
                         (DateTime?)DateTime.SpecifyKind(value.Value, DateTimeKind.Utc) :
                         null;
 
-                    Notificar(() => DataFinal);
+                    OnPropertyChanged(nameof(DataFinal));
                 }
             }
         }
@@ -71,7 +71,7 @@ namespace Domain.dto
 
                 periodo = value;
 
-                Notificar(() => Periodo);
+                OnPropertyChanged(nameof(Periodo));
             }
         }
 
@@ -93,7 +93,7 @@ namespace Domain.dto
 
                     id = value;
 
-                    Notificar(() => Id);
+                    OnPropertyChanged(nameof(Id));
                 }
             }
 
@@ -113,7 +113,7 @@ namespace Domain.dto
 
                     nome = value;
 
-                    Notificar(() => Nome);
+                    OnPropertyChanged(nameof(Nome));
                 }
             }
         }
@@ -134,7 +134,7 @@ namespace Domain.dto
 
                 localDeArmazenagem = value;
 
-                Notificar(() => LocalDeArmazenagem);
+                OnPropertyChanged(nameof(LocalDeArmazenagem));
             }
         }
 
@@ -156,7 +156,7 @@ namespace Domain.dto
 
                     id = value;
 
-                    Notificar(() => Id);
+                    OnPropertyChanged(nameof(Id));
                 }
             }
 
@@ -176,7 +176,7 @@ namespace Domain.dto
 
                     nome = value;
 
-                    Notificar(() => Nome);
+                    OnPropertyChanged(nameof(Nome));
                 }
             }
 
@@ -196,7 +196,7 @@ namespace Domain.dto
 
                     abreviaturaDaUnidade = value;
 
-                    Notificar(() => AbreviaturaDaUnidade);
+                    OnPropertyChanged(nameof(AbreviaturaDaUnidade));
                 }
             }
         }
@@ -217,7 +217,7 @@ namespace Domain.dto
 
                 itemDeEstoque = value;
 
-                Notificar(() => ItemDeEstoque);
+                OnPropertyChanged(nameof(ItemDeEstoque));
             }
         }
 
@@ -237,7 +237,7 @@ namespace Domain.dto
 
                 numeroDoLote = value;
 
-                Notificar(() => NumeroDoLote);
+                OnPropertyChanged(nameof(NumeroDoLote));
             }
         }
 
@@ -278,7 +278,7 @@ namespace Domain.dto
 
                     idMovimento = value;
 
-                    Notificar(() => IdMovimento);
+                    OnPropertyChanged(nameof(IdMovimento));
                 }
             }
 
@@ -296,7 +296,7 @@ namespace Domain.dto
 
                     origem = value;
 
-                    Notificar(() => Origem);
+                    OnPropertyChanged(nameof(Origem));
                 }
             }
 
@@ -314,7 +314,7 @@ namespace Domain.dto
 
                     idOrigem = value;
 
-                    Notificar(() => IdOrigem);
+                    OnPropertyChanged(nameof(IdOrigem));
                 }
             }
 
@@ -334,7 +334,7 @@ namespace Domain.dto
                         (DateTime?)DateTime.SpecifyKind(value.Value, DateTimeKind.Utc) :
                         null;
 
-                    Notificar(() => DataReferencia);
+                    OnPropertyChanged(nameof(DataReferencia));
                 }
             }
 
@@ -352,7 +352,7 @@ namespace Domain.dto
 
                     historico = value;
 
-                    Notificar(() => Historico);
+                    OnPropertyChanged(nameof(Historico));
                 }
             }
 
@@ -370,7 +370,7 @@ namespace Domain.dto
 
                     numeroDocumento = value;
 
-                    Notificar(() => NumeroDocumento);
+                    OnPropertyChanged(nameof(NumeroDocumento));
                 }
             }
 
@@ -388,7 +388,7 @@ namespace Domain.dto
 
                     nomeDoUsuario = value;
 
-                    Notificar(() => NomeDoUsuario);
+                    OnPropertyChanged(nameof(NomeDoUsuario));
                 }
             }
 
@@ -406,7 +406,7 @@ namespace Domain.dto
 
                     quantidadeEntrada = value;
 
-                    Notificar(() => QuantidadeEntrada);
+                    OnPropertyChanged(nameof(QuantidadeEntrada));
                 }
             }
 
@@ -424,7 +424,7 @@ namespace Domain.dto
 
                     quantidadeSaida = value;
 
-                    Notificar(() => QuantidadeSaida);
+                    OnPropertyChanged(nameof(QuantidadeSaida));
                 }
             }
 
@@ -442,7 +442,7 @@ namespace Domain.dto
 
                     quantidadeSaldo = value;
 
-                    Notificar(() => QuantidadeSaldo);
+                    OnPropertyChanged(nameof(QuantidadeSaldo));
                 }
             }
 
@@ -460,7 +460,7 @@ namespace Domain.dto
 
                     valorEntrada = value;
 
-                    Notificar(() => ValorEntrada);
+                    OnPropertyChanged(nameof(ValorEntrada));
                 }
             }
 
@@ -478,7 +478,7 @@ namespace Domain.dto
 
                     valorSaida = value;
 
-                    Notificar(() => ValorSaida);
+                    OnPropertyChanged(nameof(ValorSaida));
                 }
             }
 
@@ -496,7 +496,7 @@ namespace Domain.dto
 
                     valorSaldo = value;
 
-                    Notificar(() => ValorSaldo);
+                    OnPropertyChanged(nameof(ValorSaldo));
                 }
             }
 
@@ -514,7 +514,7 @@ namespace Domain.dto
 
                     custoMedio = value;
 
-                    Notificar(() => CustoMedio);
+                    OnPropertyChanged(nameof(CustoMedio));
                 }
             }
 
@@ -532,7 +532,7 @@ namespace Domain.dto
 
                     isSaldoFinal = value;
 
-                    Notificar(() => IsSaldoFinal);
+                    OnPropertyChanged(nameof(IsSaldoFinal));
                 }
             }
 
@@ -550,7 +550,7 @@ namespace Domain.dto
 
                     isSaldoInicial = value;
 
-                    Notificar(() => IsSaldoInicial);
+                    OnPropertyChanged(nameof(IsSaldoInicial));
                 }
             }
 
@@ -578,7 +578,7 @@ namespace Domain.dto
 
                     valorOriginalSaida = value;
 
-                    Notificar(() => ValorOriginalSaida);
+                    OnPropertyChanged(nameof(ValorOriginalSaida));
                 }
             }
 
@@ -593,8 +593,8 @@ namespace Domain.dto
 
                     movimento = value;
 
-                    Notificar(() => IsDevolucao);
-                    Notificar(() => Movimento);
+                    OnPropertyChanged(nameof(IsDevolucao));
+                    OnPropertyChanged(nameof(Movimento));
                 }
             }
 
@@ -609,7 +609,7 @@ namespace Domain.dto
 
                     abastecimento = value;
 
-                    Notificar(() => Abastecimento);
+                    OnPropertyChanged(nameof(Abastecimento));
                 }
             }
 
@@ -624,7 +624,7 @@ namespace Domain.dto
 
                     finalidadeDaNotaFiscalDeSaida = value;
 
-                    Notificar(() => FinalidadeDaNotaFiscalDeSaida);
+                    OnPropertyChanged(nameof(FinalidadeDaNotaFiscalDeSaida));
                 }
             }
         }
@@ -645,9 +645,9 @@ namespace Domain.dto
 
                 detalhes = value;
 
-                Notificar(() => ContemBateladasDeRacao);
-                Notificar(() => DataInicial);
-                Notificar(() => Detalhes);
+                OnPropertyChanged(nameof(ContemBateladasDeRacao));
+                OnPropertyChanged(nameof(DataInicial));
+                OnPropertyChanged(nameof(Detalhes));
             }
         }
 

@@ -1,0 +1,7 @@
+namespace Domain.ContabilidadeGerencial
+{
+    public class CentroDeCustoBO : BasicBO
+    {
+        public int? IdUnidade { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Domain.entity
+{
+    public class ItemDePedidoDeRacao
+    {
+        public decimal QuantidadeAjustada { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Domain.interfaces
+{
+    // Um documento que movimenta o estoque.
+    public interface IMovimentoDeEstoque
+    {
+    }
+}

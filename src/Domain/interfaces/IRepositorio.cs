@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+namespace Domain.interfaces
+{
+    // O repositório do banco de dados, implementado pela camada de dados do programa e entregue aos BOs.
+    public interface IRepositorio
+    {
+        IContaContabilRepository ContasContabeis { get; }
+
+        IGranjaRepository Granjas { get; }
+
+        ILocalDeArmazenagemRepository LocaisDeArmazenagem { get; }
+
+        // Associa o repositório aos BOs e a todos os seus descendentes.
+        void Associa(IEnumerable<BasicBO> bos);
+    }
+}

@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Infra.TypeExtension
+{
+    public static class StringExtension
+    {
+        // Converte o texto em inteiro; zero quando não é um número.
+        public static int ToInt(this string texto)
+        {
+            int.TryParse(texto, out var numero);
+            return numero;
+        }
+
+        // Converte o texto em inteiro longo; zero quando não é um número.
+        public static long ToLong(this string texto)
+        {
+            long.TryParse(texto, out var numero);
+            return numero;
+        }
+
+        // Os últimos caracteres do texto.
+        public static string Right(this string texto, int tamanho)
+        {
+            if (texto == null || texto.Length <= tamanho) return texto;
+            return texto.Substring(texto.Length - tamanho);
+        }
+
+        // O texto sem os últimos caracteres.
+        public static string RemoveRight(this string texto, int tamanho)
+        {
+            if (texto == null) return null;
+            return texto.Length <= tamanho ? string.Empty : texto.Substring(0, texto.Length - tamanho);
+        }
+
+        // O texto cortado no tamanho máximo.
+        public static string Truncate(this string texto, int tamanhoMaximo)
+        {
+            if (texto == null || texto.Length <= tamanhoMaximo) return texto;
+            return texto.Substring(0, tamanhoMaximo);
+        }
+
+        // Somente os dígitos do texto.
+        public static string RemoveNonNumericChars(this string texto)
+        {
+            return texto == null ? null : new string(texto.Where(char.IsDigit).ToArray());
+        }
+
+        // Junta os itens da lista num texto, com o separador entre eles.
+        public static string FromList(this IEnumerable<string> lista, string separador)
+        {
+            return string.Join(separador, lista);
+        }
+    }
+}
