@@ -2,13 +2,13 @@ using System.ComponentModel;
 
 namespace Domain
 {
-    public abstract class BasicEntity : INotifyPropertyChanged
+    public class BasicEntity : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public abstract int Id { get; set; }
+        public virtual int Id { get; set; }
 
-        public abstract byte[] TimeStamp { get; set; }
+        public virtual byte[] TimeStamp { get; set; }
 
         public virtual string Caption { get; set; }
 

@@ -9,7 +9,15 @@ namespace Domain.interfaces
 
         IGranjaRepository Granjas { get; }
 
+        IItemDeEstoqueRepository ItensDeEstoque { get; }
+
         ILocalDeArmazenagemRepository LocaisDeArmazenagem { get; }
+
+        IParametroDeSistemaRepository ParametrosDeSistema { get; }
+
+        ISaldoDeEstoqueRepository SaldosDeEstoque { get; }
+
+        IUsuarioRepository Usuarios { get; }
 
         // Associa o repositório aos BOs e a todos os seus descendentes.
         void Associa(IEnumerable<BasicBO> bos);

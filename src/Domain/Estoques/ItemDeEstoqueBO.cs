@@ -1,0 +1,11 @@
+namespace Domain.Estoques
+{
+    public class ItemDeEstoqueBO : BasicBO
+    {
+        public string Nome { get; set; }
+
+        public int IdUnidade { get; set; }
+
+        public bool ControlarEstoquePorLote { get; set; }
+    }
+}
