@@ -5,6 +5,10 @@ namespace Domain.interfaces
     // O repositório do banco de dados, implementado pela camada de dados do programa e entregue aos BOs.
     public interface IRepositorio
     {
+        IBancoRepository Bancos { get; }
+
+        IClienteFornecedorRepository ClientesFornecedores { get; }
+
         IContaContabilRepository ContasContabeis { get; }
 
         IGranjaRepository Granjas { get; }
@@ -13,9 +17,13 @@ namespace Domain.interfaces
 
         ILocalDeArmazenagemRepository LocaisDeArmazenagem { get; }
 
+        IMunicipioRepository Municipios { get; }
+
         IParametroDeSistemaRepository ParametrosDeSistema { get; }
 
         ISaldoDeEstoqueRepository SaldosDeEstoque { get; }
+
+        IUnidadeDeNegocioRepository UnidadesDeNegocio { get; }
 
         IUsuarioRepository Usuarios { get; }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 
 namespace Infra.TypeExtension
 {
@@ -26,6 +27,13 @@ namespace Infra.TypeExtension
             return texto.Substring(texto.Length - tamanho);
         }
 
+        // Os primeiros caracteres do texto.
+        public static string Left(this string texto, int tamanho)
+        {
+            if (texto == null || texto.Length <= tamanho) return texto;
+            return texto.Substring(0, tamanho);
+        }
+
         // O texto sem os últimos caracteres.
         public static string RemoveRight(this string texto, int tamanho)
         {
@@ -44,6 +52,20 @@ namespace Infra.TypeExtension
         public static string RemoveNonNumericChars(this string texto)
         {
             return texto == null ? null : new string(texto.Where(char.IsDigit).ToArray());
+        }
+
+        // O texto na máscara: cada '#' recebe o próximo caractere do texto ("##.###" com "12345" dá "12.345").
+        public static string Formatted(this string texto, string mascara)
+        {
+            if (texto == null) return null;
+            var resultado = new StringBuilder();
+            var posicao = 0;
+            foreach (var caractere in mascara)
+            {
+                if (posicao >= texto.Length) break;
+                resultado.Append(caractere == '#' ? texto[posicao++] : caractere);
+            }
+            return resultado.ToString();
         }
 
         // Junta os itens da lista num texto, com o separador entre eles.

@@ -1,0 +1,9 @@
+namespace Domain.Financeiro
+{
+    public class BancoBO : BasicBO
+    {
+        public string Codigo { get; set; }
+
+        public string Nome { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Domain.Financeiro
+{
+    public class MunicipioBO : BasicBO
+    {
+        public string Nome { get; set; }
+
+        public string CodigoIBGE { get; set; }
+    }
+}

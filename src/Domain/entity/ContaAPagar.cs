@@ -1,0 +1,25 @@
+using System;
+using System.Data.Linq.Mapping;
+
+namespace Domain.entity
+{
+    [Table]
+    public class ContaAPagar : BasicEntity
+    {
+        [Column] public decimal Valor { get; set; }
+        [Column] public decimal ValorPrincipal { get; set; }
+        [Column] public decimal ValorDosDescontos { get; set; }
+        [Column] public decimal ValorDaMulta { get; set; }
+        [Column] public decimal ValorDeOutrosAcrescimos { get; set; }
+        [Column] public decimal ValorDaVariacaoCambial { get; set; }
+        [Column] public decimal ValorDosJurosPagos { get; set; }
+        [Column] public decimal ValorDosJurosProvisionados { get; set; }
+        [Column] public decimal ValorPago { get; set; }
+        [Column] public decimal ValorPrincipalPago { get; set; }
+        [Column] public decimal ValorDaMultaPaga { get; set; }
+        [Column] public decimal ValorDeOutrosAcrescimosPagos { get; set; }
+        [Column] public decimal ValorDaVariacaoCambialPaga { get; set; }
+        [Column] public decimal ValorDosDescontosAplicados { get; set; }
+        [Column] public DateTime? DataDoUltimoPagamento { get; set; }
+    }
+}
