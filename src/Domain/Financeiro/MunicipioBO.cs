@@ -5,5 +5,7 @@ namespace Domain.Financeiro
         public string Nome { get; set; }
 
         public string CodigoIBGE { get; set; }
+
+        public UnidadeDaFederacaoBO Estado { get; set; }
     }
 }

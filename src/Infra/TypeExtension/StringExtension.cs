@@ -6,17 +6,16 @@ namespace Infra.TypeExtension
 {
     public static class StringExtension
     {
-        // Converte o texto em inteiro; zero quando não é um número.
+        // Os dígitos do texto como inteiro ("1234-" dá 1234); zero quando não há dígitos.
         public static int ToInt(this string texto)
         {
-            int.TryParse(texto, out var numero);
-            return numero;
+            return (int)texto.ToLong();
         }
 
-        // Converte o texto em inteiro longo; zero quando não é um número.
+        // Os dígitos do texto como inteiro longo; zero quando não há dígitos.
         public static long ToLong(this string texto)
         {
-            long.TryParse(texto, out var numero);
+            long.TryParse(texto.RemoveNonNumericChars(), out var numero);
             return numero;
         }
 
@@ -41,10 +40,11 @@ namespace Infra.TypeExtension
             return texto.Length <= tamanho ? string.Empty : texto.Substring(0, texto.Length - tamanho);
         }
 
-        // O texto cortado no tamanho máximo.
+        // O texto cortado no tamanho máximo; vazio quando não há texto.
         public static string Truncate(this string texto, int tamanhoMaximo)
         {
-            if (texto == null || texto.Length <= tamanhoMaximo) return texto;
+            if (texto == null) return string.Empty;
+            if (texto.Length <= tamanhoMaximo) return texto;
             return texto.Substring(0, tamanhoMaximo);
         }
 
@@ -66,6 +66,13 @@ namespace Infra.TypeExtension
                 resultado.Append(caractere == '#' ? texto[posicao++] : caractere);
             }
             return resultado.ToString();
+        }
+
+        // O texto como a codificação o representa: os caracteres que ela não tem viram '?'.
+        public static string Encode(this string texto, string codificacao)
+        {
+            var encoding = Encoding.GetEncoding(codificacao);
+            return encoding.GetString(encoding.GetBytes(texto));
         }
 
         // Junta os itens da lista num texto, com o separador entre eles.
