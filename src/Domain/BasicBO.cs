@@ -1,4 +1,5 @@
 using Domain.interfaces;
+using System;
 using System.ComponentModel;
 
 namespace Domain
@@ -32,6 +33,9 @@ namespace Domain
                 OnPropertyChanged(nameof(TimeStamp));
             }
         }
+
+        // O identificador universal do registro, usado em links para fora do sistema.
+        public Guid Uid { get; set; }
 
         public IRepositorio Repositorio
         {

@@ -5,11 +5,22 @@ namespace Domain.interfaces
     // O repositório do banco de dados, implementado pela camada de dados do programa e entregue aos BOs.
     public interface IRepositorio
     {
+        // O nome do banco de dados da instância.
+        string DatabaseName { get; }
+
         IBancoRepository Bancos { get; }
 
         IClienteFornecedorRepository ClientesFornecedores { get; }
 
         IContaContabilRepository ContasContabeis { get; }
+
+        IContaDeEmailRepository ContasDeEmail { get; }
+
+        IDocumentoEmMoedaEstrangeiraRepository DocumentosEmMoedaEstrangeira { get; }
+
+        IEmpenhoRepository Empenhos { get; }
+
+        IEmpresaRepository Empresas { get; }
 
         IGranjaRepository Granjas { get; }
 
@@ -17,11 +28,21 @@ namespace Domain.interfaces
 
         ILocalDeArmazenagemRepository LocaisDeArmazenagem { get; }
 
+        IModeloDeEmailRepository ModelosDeEmails { get; }
+
         IMunicipioRepository Municipios { get; }
 
         IParametroDeSistemaRepository ParametrosDeSistema { get; }
 
+        IPermissaoPorFuncionalidadeRepository PermissoesPorFuncionalidade { get; }
+
+        IRequisicaoDeCompraRepository RequisicoesDeCompras { get; }
+
         ISaldoDeEstoqueRepository SaldosDeEstoque { get; }
+
+        ITransacaoRealizadaRepository TransacoesRealizadas { get; }
+
+        IUnidadeDeMedidaRepository UnidadesDeMedida { get; }
 
         IUnidadeDeNegocioRepository UnidadesDeNegocio { get; }
 

@@ -1,0 +1,7 @@
+namespace Domain.Administracao
+{
+    // A permissão de um perfil de usuário para uma funcionalidade.
+    public class PermissaoPorFuncionalidadeBO : BasicBO
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Domain.Compras;
+
+namespace Domain.interfaces
+{
+    public interface IEmpenhoRepository
+    {
+        EmpenhoBO ConsultaEmpenho(int idEmpenho);
+    }
+}

@@ -1,0 +1,9 @@
+using Domain.Administracao;
+
+namespace Domain.interfaces
+{
+    public interface IPermissaoPorFuncionalidadeRepository
+    {
+        PermissaoPorFuncionalidadeBO ConsultaPermissao(int idPerfil, int idFuncionalidade);
+    }
+}
