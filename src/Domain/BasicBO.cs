@@ -1,3 +1,4 @@
+using Domain.Administracao;
 using Domain.interfaces;
 using System;
 using System.ComponentModel;
@@ -47,6 +48,9 @@ namespace Domain
                 OnPropertyChanged(nameof(Repositorio));
             }
         }
+
+        // O usuário que está usando o sistema.
+        public UsuarioBO UsuarioDaSessao => repositorio.Usuarios.ConsultaUsuarioDaSessao();
 
         protected void OnPropertyChanged(string propertyName)
         {

@@ -6,6 +6,10 @@ namespace Domain.Estoques
 
         public int IdUnidade { get; set; }
 
+        public UnidadeDeMedidaBO Unidade { get; set; }
+
+        public GrupoDeEstoqueBO GrupoDeEstoque { get; set; }
+
         public bool ControlarEstoquePorLote { get; set; }
     }
 }

@@ -6,6 +6,8 @@ namespace Domain.interfaces
 
         bool ValorDeParametroAsBool(string nomeDoParametro);
 
+        decimal ValorDeParametroAsDecimal(string nomeDoParametro);
+
         int ValorDeParametroAsInt(string nomeDoParametro);
     }
 }

@@ -8,6 +8,8 @@ namespace Domain.interfaces
         // O nome do banco de dados da instância.
         string DatabaseName { get; }
 
+        IAnoAgricolaRepository AnosAgricolas { get; }
+
         IBancoRepository Bancos { get; }
 
         IClienteFornecedorRepository ClientesFornecedores { get; }
@@ -15,6 +17,10 @@ namespace Domain.interfaces
         IContaContabilRepository ContasContabeis { get; }
 
         IContaDeEmailRepository ContasDeEmail { get; }
+
+        IContratoDeServicoAgricolaRepository ContratosDeServicosAgricolas { get; }
+
+        ICulturaRepository Culturas { get; }
 
         IDocumentoEmMoedaEstrangeiraRepository DocumentosEmMoedaEstrangeira { get; }
 
@@ -24,19 +30,36 @@ namespace Domain.interfaces
 
         IGranjaRepository Granjas { get; }
 
+        IHistoricoDeHorimetroOdometroRepository HistoricosDeHorimetrosOdometros { get; }
+
         IItemDeEstoqueRepository ItensDeEstoque { get; }
+
+        IItemDoImobilizadoRepository ItensDoImobilizado { get; }
+
+        ILancamentoContabilRepository LancamentosContabeis { get; }
+
+        ILavouraRepository Lavouras { get; }
 
         ILocalDeArmazenagemRepository LocaisDeArmazenagem { get; }
 
         IModeloDeEmailRepository ModelosDeEmails { get; }
 
+        IMovimentoDeEstoqueRepository MovimentosDeEstoque { get; }
+
         IMunicipioRepository Municipios { get; }
+
+        IOperacaoAgricolaRepository OperacoesAgricolas { get; }
+
+        IOperadorRepository Operadores { get; }
+
+        IOrdemDeServicoRepository OrdensDeServicos { get; }
 
         IParametroDeSistemaRepository ParametrosDeSistema { get; }
 
         IPermissaoPorFuncionalidadeRepository PermissoesPorFuncionalidade { get; }
 
         IRequisicaoDeCompraRepository RequisicoesDeCompras { get; }
+
 
         ISaldoDeEstoqueRepository SaldosDeEstoque { get; }
 

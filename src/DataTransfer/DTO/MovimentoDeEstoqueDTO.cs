@@ -1,0 +1,7 @@
+namespace DataTransfer.DTO
+{
+    public class MovimentoDeEstoqueDTO
+    {
+        public int IdItem { get; set; }
+    }
+}

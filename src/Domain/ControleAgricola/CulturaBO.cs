@@ -1,0 +1,7 @@
+namespace Domain.ControleAgricola
+{
+    public class CulturaBO : BasicBO
+    {
+        public string Nome { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using Domain.Frota;
+
+namespace Domain.interfaces
+{
+    public interface IHistoricoDeHorimetroOdometroRepository
+    {
+        HistoricoDeHorimetroOdometroBO ConsultaHistorico(int idMaquina);
+    }
+}

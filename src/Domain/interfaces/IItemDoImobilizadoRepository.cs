@@ -1,0 +1,9 @@
+using Domain.Imobilizado;
+
+namespace Domain.interfaces
+{
+    public interface IItemDoImobilizadoRepository
+    {
+        ItemDeImobilizadoBO Consulta(int idItem);
+    }
+}

@@ -1,0 +1,9 @@
+using Domain.ContabilidadeGerencial;
+
+namespace Domain.interfaces
+{
+    public interface ILancamentoContabilRepository
+    {
+        LancamentoContabilBO Consulta(string origem, int idOrigem);
+    }
+}

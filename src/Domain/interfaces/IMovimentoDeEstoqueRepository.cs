@@ -1,0 +1,13 @@
+using DataTransfer.DTO;
+using Domain.Estoques;
+using System.Collections.Generic;
+
+namespace Domain.interfaces
+{
+    public interface IMovimentoDeEstoqueRepository
+    {
+        List<MovimentoDeEstoqueBO> Lista(string origem, int idOrigem);
+
+        List<MovimentoDeEstoqueDTO> ListaMovimentosDeOrdemDeServico(int idOrdemDeServico);
+    }
+}

@@ -1,0 +1,9 @@
+using Domain.ControleAgricola;
+
+namespace Domain.interfaces
+{
+    public interface IOperacaoAgricolaRepository
+    {
+        OperacaoAgricolaBO Consulta(int idOperacao);
+    }
+}

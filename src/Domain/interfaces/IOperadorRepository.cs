@@ -1,0 +1,9 @@
+using Domain.ControleAgricola;
+
+namespace Domain.interfaces
+{
+    public interface IOperadorRepository
+    {
+        OperadorBO ConsultaOperador(int idOperador);
+    }
+}

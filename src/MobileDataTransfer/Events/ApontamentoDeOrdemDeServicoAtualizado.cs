@@ -1,0 +1,26 @@
+using System;
+
+namespace MobileDataTransfer.Events
+{
+    // O apontamento de uma ordem de serviço que o aplicativo móvel atualizou.
+    public class ApontamentoDeOrdemDeServicoAtualizado
+    {
+        public int IdOrdem { get; set; }
+        public DateTime? DataEHoraInicio { get; set; }
+        public DateTime? DataEHoraTermino { get; set; }
+        public int? IdLavoura { get; set; }
+        public int? IdOperador { get; set; }
+        public int? IdMaquina { get; set; }
+        public int? IdImplemento1 { get; set; }
+        public int? IdImplemento2 { get; set; }
+        public decimal? HorimetroInicial { get; set; }
+        public decimal? HorimetroFinal { get; set; }
+        public decimal? HorasTrabalhadas { get; set; }
+        public decimal? AreaRealizada { get; set; }
+        public decimal? PercentagemRealizada { get; set; }
+        public int? IdCombustivel { get; set; }
+        public int? IdLocalDeAbastecimento { get; set; }
+        public decimal? QuantidadeDeCombustivel { get; set; }
+        public string Observacoes { get; set; }
+    }
+}
