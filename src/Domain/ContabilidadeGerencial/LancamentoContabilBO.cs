@@ -22,7 +22,7 @@ namespace Domain.ContabilidadeGerencial
 
         public int IdEmpresa { get; set; }
         public int IdAnoAgricola { get; set; }
-        public DateTime DataReferencia { get; set; }
+        public DateTime? DataReferencia { get; set; }
         public string Historico { get; set; }
         public string NumeroDocumento { get; set; }
         public string Origem { get; set; }

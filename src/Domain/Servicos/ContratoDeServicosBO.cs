@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Infra.Repositorios;
 using Infra.TypeExtension;
 using static Domain.Servicos.ContratoDeServicosBO;
 
