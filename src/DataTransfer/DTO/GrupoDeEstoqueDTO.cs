@@ -2,6 +2,7 @@ namespace DataTransfer.DTO
 {
     public class GrupoDeEstoqueDTO
     {
+        public int Id { get; set; }
         public bool Ativo { get; set; }
         public int IdContaContabil { get; set; }
         public int? IdContaOrcamento { get; set; }

@@ -106,14 +106,14 @@ namespace Domain.ContabilidadeGerencial
             IdOrigem = apropriacaoDTO.IdOrigem;
             Origem = apropriacaoDTO.Origem;
             Valor = apropriacaoDTO.Valor;
-            var dictItens = Itens.ToDictionary(i => i.IdApropriacao);
+            var dictItens = Itens.ToDictionary(i => i.Id);
             Itens.Clear();
             foreach (var itemDTO in apropriacaoDTO.Itens)
             {
-                var item = dictItens.ContainsKey(itemDTO.IdApropriacao) ? dictItens[itemDTO.IdApropriacao] : new Item();
+                var item = dictItens.ContainsKey(itemDTO.Id) ? dictItens[itemDTO.Id] : new Item();
                 item.Valor = itemDTO.Valor;
                 item.IdApropriacao = itemDTO.IdApropriacao;
-                item.Id = itemDTO.IdApropriacao;
+                item.Id = itemDTO.Id;
                 item.IdConta = itemDTO.IdConta;
                 item.Percentagem = itemDTO.Percentagem;
                 this.IncluiItem(item);

@@ -1,3 +1,4 @@
+using DataTransfer.DTO;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -15,6 +16,10 @@ namespace Domain.ContabilidadeGerencial
             public int? IdCentroDeCustos { get; set; }
             public int? IdUnidadeDeNegocios { get; set; }
             public int? IdClienteFornecedor { get; set; }
+            public int? IdVinculo { get; set; }
+            public string TipoDeVinculo { get; set; }
+            public string Historico { get; set; }
+            public bool IsPrevisao { get; set; }
             public decimal? Quantidade { get; set; }
             public decimal? ValorDebito { get; set; }
             public decimal? ValorCredito { get; set; }
@@ -27,8 +32,39 @@ namespace Domain.ContabilidadeGerencial
         public string NumeroDocumento { get; set; }
         public string Origem { get; set; }
         public int IdOrigem { get; set; }
+        public bool IsTransferenciaDeSaldo { get; set; }
         public decimal? Valor { get; set; }
         public List<Partida> Partidas { get; } = new List<Partida>();
+
+        // Toma os valores e as partidas do lançamento do DTO (um modelo, por exemplo).
+        public void Atualiza(LancamentoContabilDTO lancamentoDTO)
+        {
+            DataReferencia = lancamentoDTO.DataReferencia;
+            Historico = lancamentoDTO.Historico;
+            IdAnoAgricola = lancamentoDTO.IdAnoAgricola;
+            IdEmpresa = lancamentoDTO.IdEmpresa;
+            IdOrigem = lancamentoDTO.IdOrigem;
+            IsTransferenciaDeSaldo = lancamentoDTO.IsTransferenciaDeSaldo;
+            NumeroDocumento = lancamentoDTO.NumeroDocumento;
+            Origem = lancamentoDTO.Origem;
+            TimeStamp = lancamentoDTO.TimeStamp;
+            Valor = lancamentoDTO.Valor;
+
+            Partidas.Clear();
+            foreach (var partida in lancamentoDTO.Partidas)
+            {
+                AdicionaPartida(new Partida
+                {
+                    IdCentroDeCustos = partida.IdCentroDeCustos,
+                    IdClienteFornecedor = partida.IdClienteFornecedor,
+                    IdContaContabil = partida.IdContaContabil,
+                    IdUnidadeDeNegocios = partida.IdUnidadeDeNegocios,
+                    Quantidade = partida.Quantidade,
+                    ValorCredito = partida.ValorCredito,
+                    ValorDebito = partida.ValorDebito
+                });
+            }
+        }
 
         public void AdicionaPartida(Partida partida)
         {
@@ -52,7 +88,12 @@ namespace Domain.ContabilidadeGerencial
         // Põe na última partida de crédito a diferença entre o valor e a soma dos créditos.
         public void AjustaCreditos(decimal valor)
         {
-            var creditos = Partidas.Where(p => p.ValorCredito.HasValue).ToList();
+            AjustaCreditos(Partidas, valor);
+        }
+
+        public void AjustaCreditos(List<Partida> partidas, decimal valor)
+        {
+            var creditos = partidas.Where(p => p.ValorCredito.HasValue).ToList();
             if (creditos.Any()) creditos.Last().ValorCredito += valor - creditos.Sum(p => p.ValorCredito.Value);
         }
 

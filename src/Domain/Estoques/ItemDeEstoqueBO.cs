@@ -11,5 +11,8 @@ namespace Domain.Estoques
         public GrupoDeEstoqueBO GrupoDeEstoque { get; set; }
 
         public bool ControlarEstoquePorLote { get; set; }
+
+        // Se a entrada dos grãos vale pelo peso com os descontos da classificação.
+        public bool DeduzirDescontos { get; set; }
     }
 }

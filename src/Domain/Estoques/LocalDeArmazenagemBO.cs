@@ -5,5 +5,7 @@ namespace Domain.Estoques
         public string Nome { get; set; }
 
         public int IdEmpresa { get; set; }
+
+        public int? IdUnidadeDeNegocio { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using DataTransfer.DTO;
 using System;
 using System.Data.Linq.Mapping;
 
@@ -6,6 +7,14 @@ namespace Domain.entity
     [Table]
     public class ContaAPagar : BasicEntity
     {
+        [Column] public int IdEmpresa { get; set; }
+        [Column] public int IdAnoAgricola { get; set; }
+        [Column] public int IdFornecedor { get; set; }
+        [Column] public string NumeroDocumento { get; set; }
+        [Column] public string Origem { get; set; }
+        [Column] public int IdOrigem { get; set; }
+        [Column] public DateTime? DataEmissao { get; set; }
+        [Column] public DateTime DataVencimento { get; set; }
         [Column] public decimal Valor { get; set; }
         [Column] public decimal ValorPrincipal { get; set; }
         [Column] public decimal ValorDosDescontos { get; set; }
@@ -21,5 +30,7 @@ namespace Domain.entity
         [Column] public decimal ValorDaVariacaoCambialPaga { get; set; }
         [Column] public decimal ValorDosDescontosAplicados { get; set; }
         [Column] public DateTime? DataDoUltimoPagamento { get; set; }
+        public string NomeDoFornecedor { get; set; }
+        public LancamentoContabilDTO LancamentoContabil { get; set; }
     }
 }

@@ -5,5 +5,7 @@ namespace Domain.interfaces
     public interface ILancamentoContabilRepository
     {
         LancamentoContabilBO Consulta(string origem, int idOrigem);
+
+        void Salva(LancamentoContabilBO lancamento);
     }
 }

@@ -9,5 +9,7 @@ namespace Domain.interfaces
         List<MovimentoDeEstoqueBO> Lista(string origem, int idOrigem);
 
         List<MovimentoDeEstoqueDTO> ListaMovimentosDeOrdemDeServico(int idOrdemDeServico);
+
+        void SalvaMovimento(MovimentoDeEstoqueBO movimento);
     }
 }

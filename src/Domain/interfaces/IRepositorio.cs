@@ -10,6 +10,8 @@ namespace Domain.interfaces
 
         IAnoAgricolaRepository AnosAgricolas { get; }
 
+        IAtivacaoDeCustosRepository AtivacoesDeCustos { get; }
+
         IBancoRepository Bancos { get; }
 
         IClienteFornecedorRepository ClientesFornecedores { get; }
@@ -73,5 +75,8 @@ namespace Domain.interfaces
 
         // Associa o repositório aos BOs e a todos os seus descendentes.
         void Associa(IEnumerable<BasicBO> bos);
+
+        // Grava no banco de dados o que se salvou no repositório.
+        void SubmitChanges();
     }
 }
