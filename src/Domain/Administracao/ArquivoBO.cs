@@ -1,0 +1,6 @@
+namespace Domain.Administracao
+{
+    public class ArquivoBO : BasicBO
+    {
+    }
+}

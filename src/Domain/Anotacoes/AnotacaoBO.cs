@@ -1,0 +1,6 @@
+namespace Domain.Anotacoes
+{
+    public class AnotacaoBO : BasicBO
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Domain.IRPF
+{
+    public class ContaIRPFBO : BasicBO
+    {
+    }
+}

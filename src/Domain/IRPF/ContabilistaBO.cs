@@ -1,0 +1,6 @@
+namespace Domain.IRPF
+{
+    public class ContabilistaBO : BasicBO
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Domain.Obrigacoes
+{
+    public class AtribuicaoDeObrigacaoBO : BasicBO
+    {
+    }
+}
