@@ -233,7 +233,7 @@ namespace Domain.Tests
         }
 
         [Fact]
-        public void ReportaAprovacaoEnviaOEmailAQuemPediu()
+        public async Task ReportaAprovacaoEnviaOEmailAQuemPediu()
         {
             var servidor = new TcpListener(IPAddress.Loopback, 0);
             servidor.Start();
@@ -250,11 +250,12 @@ namespace Domain.Tests
 
             ordem.ReportaAprovacao("Rita");
 
-            Assert.True(recebido.Wait(TimeSpan.FromSeconds(20)));
+            Assert.Same(recebido, await Task.WhenAny(recebido, Task.Delay(TimeSpan.FromSeconds(20))));
             servidor.Stop();
-            Assert.Contains("RCPT TO:<ana@fazenda.com.br>", recebido.Result);
-            Assert.Contains("Subject: Ordem de compra 5 aprovada", recebido.Result);
-            Assert.Contains("Fornecedor: Casa do Trator<br/>Aprovador: Rita", recebido.Result.Replace("=\r\n", ""));
+            var conversa = await recebido;
+            Assert.Contains("RCPT TO:<ana@fazenda.com.br>", conversa);
+            Assert.Contains("Subject: Ordem de compra 5 aprovada", conversa);
+            Assert.Contains("Fornecedor: Casa do Trator<br/>Aprovador: Rita", conversa.Replace("=\r\n", ""));
         }
 
         // Um servidor SMTP mínimo que recebe um e-mail e devolve a conversa.
