@@ -34,7 +34,7 @@ namespace Domain.Tests
 
         static ClienteFornecedorBO Fornecedor(int id, int idBanco)
         {
-            var fornecedor = new ClienteFornecedorBO { Id = id, Nome = "Fornecedor " + id, Juridica = true, Cnpj = "9876543200019" + id, Logradouro = "Rua " + id, Numero = "1", Complemento = "", Bairro = "Centro", Cep = "85900000", IdMunicipio = 1, Repositorio = Repositorio };
+            var fornecedor = new ClienteFornecedorBO { Id = id, Nome = "Fornecedor " + id, Juridica = true, Cnpj = (98765432000190 + id).ToString(), Logradouro = "Rua " + id, Numero = "1", Complemento = "", Bairro = "Centro", Cep = "85900000", IdMunicipio = 1, Repositorio = Repositorio };
             fornecedor.AdicionaContaCorrente(new ClienteFornecedorBO.ContaCorrente { IdBanco = idBanco, CodigoAgencia = "4321-0", Numero = "555-1" });
             return fornecedor;
         }
@@ -105,25 +105,45 @@ namespace Domain.Tests
             Assert.Equal("Título 3 sem código de barras!", erro(conta, autorizacao));
         }
 
+        // Depósitos no próprio banco (um fornecedor com dois títulos), um em outro banco, dois boletos do próprio banco e um de outro.
+        static AutorizacaoDePagamentoBO AutorizacaoDeTodasAsFormas(ContaCorrenteBO conta)
+        {
+            int banco = int.Parse(conta.Banco.Codigo), outroBanco = banco == 1 ? 341 : 1;
+            var fornecedor = Fornecedor(1201, banco);
+            var autorizacao = new AutorizacaoDePagamentoBO { ContaCorrente = conta, DataDeReferencia = new DateTime(2026, 5, 20), ValorAutorizado = 2800 };
+            autorizacao.Itens.AddRange(new[] {
+                Item(1, 100, "Depósito", fornecedor), Item(2, 150, "Depósito", fornecedor), Item(3, 200, "Depósito", Fornecedor(2, banco)), Item(4, 250, "Depósito", Fornecedor(3, outroBanco)),
+                Item(5, 300, "Boleto", Fornecedor(4, 1), conta.Banco.Codigo + "91790010104351004791020150008291070026000"),
+                Item(6, 800, "Boleto", Fornecedor(5, 1), conta.Banco.Codigo + "99755000000400003381260007827136950000633"),
+                Item(7, 1000, "Boleto", Fornecedor(6, 1), outroBanco.ToString("000") + "99755000000400003381260007827136950000633") });
+            autorizacao.Itens.ForEach(i => i.IdAutorizacao = 310);
+            return autorizacao;
+        }
+
         [Theory]
-        [InlineData("341", "AAJJ", "000003000000000000010000")]
-        [InlineData("001", "ABABJJJJ", "000004000000000000030000")]
-        [InlineData("237", "ABABJJ", "000003000000000000020000")]
-        public void SerializaOArquivoCnab240DoBanco(string banco, string segmentos, string rodapeDoPrimeiroLote)
+        [InlineData("341", "AAAJJJ", "040 040 030 030")]
+        [InlineData("001", "ABABABJJJJJJ", "042 042 040 040")]
+        [InlineData("237", "ABABABJJJ", "045 045 040 040")]
+        public void SerializaOArquivoCnab240DoBanco(string banco, string segmentos, string versoesDosLotes)
         {
             var conta = Conta(banco);
-            var remessa = new RemessaDePagamentosFactory().CriaRemessa(conta, Autorizacao(conta));
+            var remessa = new RemessaDePagamentosFactory().CriaRemessa(conta, AutorizacaoDeTodasAsFormas(conta));
 
             var linhas = new RemessaDePagamentosSerializer().SerializaCnab240(banco, remessa).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
 
             Assert.All(linhas, l => Assert.Equal(240, l.Length));
             Assert.StartsWith(banco + "00000", linhas[0]);
-            Assert.StartsWith(banco + "99999", linhas.Last());
-            Assert.Equal(segmentos, string.Concat(linhas.Where(l => l[7] == '3').Select(l => l[13])));
-            var primeiroRodape = linhas.First(l => l.Substring(3, 5) == "00015");
-            Assert.Equal(rodapeDoPrimeiroLote, primeiroRodape.Substring(17, 24));
             Assert.Equal("Fazenda Boa Vista Ltda", linhas[0].Substring(72, 30).Trim());
-            Assert.Equal(remessa.Rodape.QuantidadeDeLotes.ToString("000000"), linhas.Last().Substring(17, 6));
+            Assert.Equal(segmentos, string.Concat(linhas.Where(l => l[7] == '3').Select(l => l[13])));
+            Assert.Equal(versoesDosLotes, string.Join(" ", linhas.Where(l => l[7] == '1').Select(l => l.Substring(13, 3))));
+            var lotes = linhas.Skip(1).Take(linhas.Length - 2).GroupBy(l => l.Substring(3, 4)).ToList();
+            Assert.All(lotes, lote =>
+            {
+                Assert.Equal(lote.Count().ToString("000000"), lote.Last().Substring(17, 6));
+                Assert.Equal(Enumerable.Range(1, lote.Count() - 2).Select(n => n.ToString("00000")), lote.Skip(1).Take(lote.Count() - 2).Select(l => l.Substring(8, 5)));
+            });
+            Assert.StartsWith(banco + "99999", linhas.Last());
+            Assert.Equal(lotes.Count.ToString("000000") + linhas.Length.ToString("000000"), linhas.Last().Substring(17, 12));
         }
 
         [Fact]
@@ -141,6 +161,8 @@ namespace Domain.Tests
             Assert.Equal(new[] { 101, 102, 103, 104 }, sequencia.Cheques.Select(c => c.Numero));
             Assert.All(sequencia.Cheques, c => Assert.Equal("Não emitido", c.Situacao));
             Assert.Equal(3, sequencia.IdContaCorrente);
+            sequencia.Id = 9;
+            Assert.All(sequencia.Cheques, c => Assert.Equal(9, c.IdSequencia));
         }
     }
 }

@@ -100,7 +100,7 @@ namespace Domain.Financeiro {
                     registro += deposito.SegmentoA.CodigoDoBancoFavorecido.ToString("000");
                     registro += deposito.SegmentoA.CodigoDoBancoFavorecido == Constants.Constants.Bancos.Itau.Codigo.ToInt() ? string.Format("0{0:0000} 0000000{1:00000} {2}", deposito.SegmentoA.CodigoDaAgenciaFavorecida, deposito.SegmentoA.NumeroDaContaFavorecida, deposito.SegmentoA.DigitoVerificadorDaAgenciaContaFavorecida) : string.Format("{0:00000} {1:000000000000} {2}", deposito.SegmentoA.CodigoDaAgenciaFavorecida, deposito.SegmentoA.NumeroDaContaFavorecida, deposito.SegmentoA.DigitoVerificadorDaAgenciaContaFavorecida);
                     registro += deposito.SegmentoA.NomeDoFavorecido.Truncate(30).PadRight(30);
-                    registro += deposito.SegmentoA.NumeroDoDocumentoDoPagador.PadRight(20);
+                    registro += deposito.SegmentoA.NumeroDoDocumentoDoPagador.Truncate(20).PadRight(20);
                     registro += deposito.SegmentoA.DataDePagamento.ToString("ddMMyyyy");
                     registro += deposito.SegmentoA.TipoDeMoeda;
                     registro += new string(' ', 8);
@@ -183,7 +183,7 @@ namespace Domain.Financeiro {
                     registro += titulo.DataDePagamento.ToString("ddMMyyyy");
                     registro += this.decimalParaInteiro(titulo.ValorDoPagamento).ToString("000000000000000");                    
                     registro += new string('0', 15);
-                    registro += titulo.SeuNumero.PadRight(20);
+                    registro += titulo.SeuNumero.Truncate(20).PadRight(20);
                     registro += new string('0', 13);
                     registro += new string(' ', 15);
                     registro += new string(' ', 10);
@@ -305,7 +305,7 @@ namespace Domain.Financeiro {
                     registro += deposito.SegmentoA.DigitoVerificadorDaAgenciaContaFavorecida;
                     registro += deposito.SegmentoA.NomeDoFavorecido.Truncate(30).PadRight(30);
                     registro += new string(' ', 6);
-                    registro += deposito.SegmentoA.NumeroDoDocumentoDoPagador.PadRight(6);
+                    registro += deposito.SegmentoA.NumeroDoDocumentoDoPagador.Truncate(6).PadRight(6);
                     registro += new string(' ', 8);
                     registro += deposito.SegmentoA.DataDePagamento.ToString("ddMMyyyy");
                     registro += deposito.SegmentoA.TipoDeMoeda;
@@ -419,7 +419,7 @@ namespace Domain.Financeiro {
                     registro += titulo.DataDePagamento.ToString("ddMMyyyy");
                     registro += this.decimalParaInteiro(titulo.ValorDoPagamento).ToString("000000000000000");
                     registro += new string('0', 15);
-                    registro += titulo.SeuNumero.PadRight(20);
+                    registro += titulo.SeuNumero.Truncate(20).PadRight(20);
                     registro += new string(' ', 20);
                     registro += titulo.CodigoDaMoeda.ToString("00");
                     registro += new string(' ', 6);
@@ -557,7 +557,7 @@ namespace Domain.Financeiro {
                     registro += deposito.SegmentoA.DigitoVerificadorDaContaFavorecida;
                     registro += deposito.SegmentoA.DigitoVerificadorDaAgenciaContaFavorecida;
                     registro += deposito.SegmentoA.NomeDoFavorecido.Truncate(30).PadRight(30);
-                    registro += deposito.SegmentoA.NumeroDoDocumentoDoPagador.PadRight(20);
+                    registro += deposito.SegmentoA.NumeroDoDocumentoDoPagador.Truncate(20).PadRight(20);
                     registro += deposito.SegmentoA.DataDePagamento.ToString("ddMMyyyy");
                     registro += deposito.SegmentoA.TipoDeMoeda;
                     registro += this.decimalParaInteiro(deposito.SegmentoA.QuantidadeDeMoeda).ToString("000000000000000");
@@ -665,7 +665,7 @@ namespace Domain.Financeiro {
                     registro += titulo.DataDePagamento.ToString("ddMMyyyy");
                     registro += this.decimalParaInteiro(titulo.ValorDoPagamento).ToString("000000000000000");
                     registro += new string('0', 15);
-                    registro += titulo.SeuNumero.PadRight(20);
+                    registro += titulo.SeuNumero.Truncate(20).PadRight(20);
                     registro += new string(' ', 20);
                     registro += titulo.CodigoDaMoeda.ToString("00");
                     registro += new string(' ', 6);

@@ -14,7 +14,9 @@ namespace Domain.Financeiro
 
         public void AdicionaCheque(ChequeBO cheque)
         {
+            cheque.IdSequencia = Id;
             cheque.Repositorio = repositorio;
+            PropertyChanged += cheque.SequenciaChanged;
             Cheques.Add(cheque);
         }
     }

@@ -165,7 +165,7 @@ namespace Domain.Financeiro {
                         CodigoDoBanco = contaCorrente.Banco.Codigo.ToInt(),
                         CodigoDoLote = codigoDoLote,
                         TipoDeRegistro = 3,
-                        NumeroDoRegistro = ++totalDeRegistros,
+                        NumeroDoRegistro = banco == Constants.Constants.Bancos.Itau ? totalDeRegistros : ++totalDeRegistros, // Itaú: o segmento B não é gravado
                         Segmento = "B",
                         TipoDeInscricaoDoFavorecido = favorecido.Juridica ? 2 : 1,
                         InscricaoDoFavorecido = favorecido.CnpjCpf.RemoveNonNumericChars(),
@@ -194,7 +194,7 @@ namespace Domain.Financeiro {
                 CodigoDoBanco = contaCorrente.Banco.Codigo.ToInt(),
                 CodigoDoLote = codigoDoLote,
                 TipoDeRegistro = 5,
-                QuantidadeDeRegistros = dto.Depositos.Count + 2, // Header e Trailler contam como 2 registros:
+                QuantidadeDeRegistros = totalDeRegistros + 2, // Header e Trailler contam como 2 registros:
                 ValorDosPagamentos = dto.Depositos.Sum(d=>d.SegmentoA.ValorDoPagamento)
             };
             return dto;
