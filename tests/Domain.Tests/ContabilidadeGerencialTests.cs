@@ -41,16 +41,28 @@ namespace Domain.Tests
             servico.AtivaCustos(9, 1, new AnoAgricolaBO { Id = 3 }, new CulturaBO { Id = 2 }, Custos,
                 new[] { new MovimentoContabilDTO { AnoDeBalanco = 2026, ValorDebito = 500 } },
                 new[] { new SumarioDeProducaoPorAnoDeBalancoDTO { AnoDeBalanco = 2026, Quantidade = 1000 } },
-                new[] { new SumarioDeVendasPorAnoDeBalancoDTO { AnoDeBalanco = 2026, Quantidade = 300, IdUnidadeDeNegocio = 4 } },
+                Enumerable.Range(4, 3).Select(u => new SumarioDeVendasPorAnoDeBalancoDTO { AnoDeBalanco = 2026, Quantidade = 100, IdUnidadeDeNegocio = u }),
                 Enumerable.Range(1, 3).Select(i => new SaldoEmEstoquePorAnoDeBalancoDTO { AnoDeBalanco = 2026, IdItem = 5, IdLocal = i, IdContaContabil = 500, Saldo = 100 }),
                 new DateTime(2026, 1, 31));
 
             repositorio.AtivacoesDeCustos.Received(1).SalvaAtivacao(Arg.Is<AtivacaoDeCustosBO>(a => a.IdEmpresa == 1 && a.IdAnoAgricola == 3 && a.IdCultura == 2));
-            Assert.Equal(new[] { "100::600.00 101:100.00: 900:600.00: 900::100.00", "900::500.00 950:500.00:", "900::500.00 500:166.67: 500:166.67: 500:166.66:" }, lancamentos.Select(Partidas));
+            Assert.Equal(new[] { "100::600.00 101:100.00: 900:600.00: 900::100.00", "900::500.00 950:166.67: 950:166.67: 950:166.66:", "900::500.00 500:166.67: 500:166.67: 500:166.66:" }, lancamentos.Select(Partidas));
             Assert.Equal("ATIVAÇÃO DOS CUSTOS DE SOJA - 2025/2026", lancamentos[0].Historico);
             Assert.All(lancamentos.Skip(1), l => Assert.Equal(new DateTime(2026, 6, 30), l.DataReferencia));
             Assert.Equal(new[] { "1:ENTRADA:166.67", "2:ENTRADA:166.67", "3:ENTRADA:166.66" }, movimentos.Select(m => $"{m.IdLocal}:{m.Natureza}:{m.Valor}"));
             repositorio.Received(1).SubmitChanges();
+        }
+
+        [Fact]
+        public void AjusteNegativoDeCmvPoeOArredondamentoNoUltimoCredito()
+        {
+            var (repositorio, _, _) = Repositorio();
+            var ativacao = new AtivacaoDeCustosBO { IdAnoAgricola = 3, IdCultura = 2, Repositorio = repositorio };
+
+            var ajuste = ativacao.ContabilizaAjusteDeCmv(-100, Enumerable.Range(4, 3).Select(u => new SumarioDeVendasPorAnoDeBalancoDTO { Quantidade = 10, IdUnidadeDeNegocio = u }), DateTime.Today);
+
+            Assert.Equal("900:100.00: 950::33.33 950::33.33 950::33.34", Partidas(ajuste));
+            ajuste.Valida();
         }
 
         [Fact]

@@ -7,7 +7,9 @@ using Infra.Type;
 using NSubstitute;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using Xunit;
 
 namespace Domain.Tests
@@ -192,12 +194,26 @@ namespace Domain.Tests
         }
 
         [Fact]
+        public void RecebimentoFazIdaEVoltaComoDataContract()
+        {
+            var serializador = new DataContractSerializer(typeof(RecebimentoDeTitulosDTO));
+            var dados = new MemoryStream();
+            serializador.WriteObject(dados, Recebimento());
+            dados.Position = 0;
+
+            var recebimento = (RecebimentoDeTitulosDTO)serializador.ReadObject(dados);
+
+            Assert.Equal(new object[] { 1, 2, 62m, 4, "multa" }, new object[] { recebimento.IdContaFavorecida, recebimento.Recebimentos.Count, recebimento.Recebimentos[0].ValorPrincipal + recebimento.Recebimentos[0].ValorDosJuros,
+                recebimento.ClassificacaoMulta.IdCentroDeCusto, recebimento.ClassificacaoMulta.Referencia });
+        }
+
+        [Fact]
         public void RecebimentoValidaJuntandoAsMensagens()
         {
             var recebimento = Recebimento();
             recebimento.DataDeRecebimento = new DateTime(2025, 12, 31);
             recebimento.Recebimentos[0].ValorPrincipal = 120;
-            recebimento.Recebimentos[1].ValorParaRecebimento = -1;
+            recebimento.Recebimentos[1].ValorDosDescontos = 50;
             recebimento.IdContaFavorecida = 0;
             recebimento.ValorDaMovimentacaoFinanceira = 50;
             recebimento.CalculaTotais();

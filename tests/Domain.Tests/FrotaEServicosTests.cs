@@ -4,7 +4,6 @@ using Domain.interfaces;
 using Domain.Servicos;
 using NSubstitute;
 using System;
-using System.Collections.Generic;
 using Xunit;
 
 namespace Domain.Tests
@@ -30,7 +29,7 @@ namespace Domain.Tests
         public void ContratoDeServicosAcompanhaSeusItensEParcelas()
         {
             var contrato = new ContratoDeServicosBO();
-            var item = new ContratoDeServicosBO.Item { ValorTotal = 1200, FormaDeRemuneracao = "Por serviço", Parcelas = new List<ContratoDeServicosBO.Parcela>() };
+            var item = new ContratoDeServicosBO.Item { ValorTotal = 1200, FormaDeRemuneracao = "Por serviço" };
             contrato.AdicionaItens(new[] { item, new ContratoDeServicosBO.Item { ValorTotal = 300, FormaDeRemuneracao = "Por serviço" } });
             item.AdicionaParcelas(new[] { new ContratoDeServicosBO.Parcela { Valor = 600 }, new ContratoDeServicosBO.Parcela { Valor = 600 } });
 
@@ -44,7 +43,9 @@ namespace Domain.Tests
             contrato.RemoveItem(item);
             contrato.Id = 18;
             Assert.Equal(17, item.IdContrato);
-            contrato.AdicionaItem(new ContratoDeServicosBO.Item { FormaDeRemuneracao = "Avulsa" });
+            var avulso = new ContratoDeServicosBO.Item { FormaDeRemuneracao = "Avulsa" };
+            contrato.AdicionaItem(avulso);
+            Assert.Equal(18, avulso.IdContrato);
             Assert.Null(contrato.Valor);
             contrato.RemoveItens();
             Assert.Empty(contrato.Itens);

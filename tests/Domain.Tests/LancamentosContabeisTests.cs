@@ -208,19 +208,21 @@ namespace Domain.Tests
         {
             var provisao = new LancamentoContabilBO { Valor = 90 };
             provisao.AdicionaPartida(new LancamentoContabilBO.Partida { IdContaContabil = 80, ValorDebito = 90 });
-            provisao.AdicionaPartida(new LancamentoContabilBO.Partida { IdContaContabil = 81, ValorCredito = 60, IdCentroDeCustos = 3 });
-            provisao.AdicionaPartida(new LancamentoContabilBO.Partida { IdContaContabil = 82, ValorCredito = 30 });
-            var baixa = Fabrica.CriaBaixaDeProvisaoDeJuros(new CompensacaoDeContasAPagarDTO.Baixa { IdContaAPagar = 5, ValorBaixaProvisaoJuros = 45 }, provisao, Dia, 1);
-            Assert.Equal("81:30.00: 82:15.00: 80::45.00", Partidas(baixa));
-
             var provisaoDTO = new LancamentoContabilDTO { Origem = "ProvisaoDeJuros", Valor = 90 };
             provisaoDTO.Partidas.Add(new LancamentoContabilDTO.Partida { IdContaContabil = 80, ValorDebito = 90 });
-            provisaoDTO.Partidas.Add(new LancamentoContabilDTO.Partida { IdContaContabil = 81, ValorCredito = 90 });
+            for (var conta = 81; conta <= 83; conta++)
+            {
+                provisao.AdicionaPartida(new LancamentoContabilBO.Partida { IdContaContabil = conta, ValorCredito = 30 });
+                provisaoDTO.Partidas.Add(new LancamentoContabilDTO.Partida { IdContaContabil = conta, ValorCredito = 30 });
+            }
+            var baixa = Fabrica.CriaBaixaDeProvisaoDeJuros(new CompensacaoDeContasAPagarDTO.Baixa { IdContaAPagar = 5, ValorBaixaProvisaoJuros = 10 }, provisao, Dia, 1);
+            Assert.Equal("81:3.33: 82:3.33: 83:3.34: 80::10.00", Partidas(baixa));
+
             var movimentacao = new MovimentacaoFinanceiraBO { Id = 77, Data = Dia };
-            movimentacao.PagamentosDeTitulos.Add(new PagamentoDeTituloBO { IdContaAPagar = 5, ValorBaixaProvisaoJuros = 9 });
+            movimentacao.PagamentosDeTitulos.Add(new PagamentoDeTituloBO { IdContaAPagar = 5, ValorBaixaProvisaoJuros = 10 });
             movimentacao.PagamentosDeTitulos.Add(new PagamentoDeTituloBO { IdContaAPagar = 6 });
             var baixas = Fabrica.CriaBaixasDeProvisoesDeJuros(movimentacao, new[] { new ContaAPagar { Id = 5, IdEmpresa = 1 } }, new[] { provisaoDTO }, 3);
-            Assert.Equal("81:9.00: 80::9.00", Partidas(Assert.Single(baixas)));
+            Assert.Equal("81:3.33: 82:3.33: 83:3.34: 80::10.00", Partidas(Assert.Single(baixas)));
             Assert.Equal(77, baixas[0].IdOrigem);
             Assert.Equal("Provisão contábil dos juros do título 5 não encontrada!",
                 Assert.Throws<Exception>(() => Fabrica.CriaBaixasDeProvisoesDeJuros(movimentacao, new[] { new ContaAPagar { Id = 5, Origem = "Financiamento" } }, new[] { provisaoDTO }, 3)).Message);

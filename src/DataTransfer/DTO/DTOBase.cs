@@ -1,7 +1,9 @@
 using System.ComponentModel;
+using System.Runtime.Serialization;
 
 namespace DataTransfer.DTO
 {
+    [DataContract]
     public class DTOBase : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;

@@ -9,6 +9,6 @@ namespace DataTransfer.DTO
         public decimal ValorDosJuros { get; set; }
         public decimal ValorDeOutrosAcrescimos { get; set; }
         public decimal ValorDaVariacaoCambial { get; set; }
-        public decimal ValorParaRecebimento { get; set; }
+        public decimal ValorParaRecebimento => ValorPrincipal - ValorDosDescontos + ValorDaMulta + ValorDosJuros + ValorDeOutrosAcrescimos + ValorDaVariacaoCambial;
     }
 }

@@ -104,7 +104,7 @@ namespace Domain.Servicos
 			decimal comissao;
 			int idSacado;
 			int idContaDeReceita;
-			List<Parcela> parcelas;
+			List<Parcela> parcelas = new List<Parcela>();
 
 			public int IdContrato { get => idContrato; set { if (idContrato == value) return; idContrato = value; OnPropertyChanged(nameof(IdContrato)); } }
 			public int IdServico { get => idServico; set { if (idServico == value) return; idServico = value; OnPropertyChanged(nameof(IdServico)); } }
@@ -208,7 +208,7 @@ namespace Domain.Servicos
 
 		public void AdicionaItem(Item item)
 		{
-
+			item.IdContrato = Id;
 			Itens.Add(item);
 			item.Repositorio = repositorio;
 			PropertyChanged += item.ContratoChanged;

@@ -184,6 +184,8 @@ namespace Domain.ContabilidadeGerencial
                     ValorCredito = valor < 0 ? (decimal?)decimal.Round(-valor * venda.Quantidade / totalDeVendas, 2) : null
                 });
             }
+            if (valor > 0) lancamento.AjustaDebitos(lancamento.Valor.Value);
+            else lancamento.AjustaCreditos(lancamento.Valor.Value);
 
             return lancamento;
         }
