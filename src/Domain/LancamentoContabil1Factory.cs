@@ -671,7 +671,7 @@ namespace Domain.ContabilidadeGerencial
 					lancamento.AdicionaPartida(partidaBaixa);
 				}
 			}
-			lancamento.AjustaDebitos(lancamento.Partidas.ToList(), lancamento.Valor.Value);
+			lancamento.AjustaDebitos(lancamento.Valor.Value);
 
 			LancamentoContabilBO.Partida partidaDebitoProvisao = provisaoABaixar.Partidas.Where(partida => partida.ValorDebito != null).FirstOrDefault();
 
@@ -994,7 +994,7 @@ namespace Domain.ContabilidadeGerencial
 							lancamentoDeBaixaDeProvisaoDeJuros.AdicionaPartida(partidaBaixa);
 						}
 					}
-					lancamentoDeBaixaDeProvisaoDeJuros.AjustaDebitos(lancamentoDeBaixaDeProvisaoDeJuros.Partidas.ToList(), lancamentoDeBaixaDeProvisaoDeJuros.Valor.Value);
+					lancamentoDeBaixaDeProvisaoDeJuros.AjustaDebitos(lancamentoDeBaixaDeProvisaoDeJuros.Valor.Value);
 
 					LancamentoContabilDTO.Partida partidaDebitoProvisao = provisaoDeJuros.Partidas.Where(partida => partida.ValorDebito != null).FirstOrDefault();
 

@@ -504,7 +504,7 @@ namespace Domain.dto
       this.ValorDosJuros = this.Recebimentos.Sum(c => c.ValorDosJuros);
       this.ValorDeOutrosAcrescimos = this.Recebimentos.Sum(c => c.ValorDeOutrosAcrescimos);
       this.ValorDaVariacaoCambial = this.Recebimentos.Sum(c => c.ValorDaVariacaoCambial);
-      this.ValorParaRecebimento = this.ValorPrincipal - this.ValorDosDescontos + this.ValorDaMulta + this.ValorDosJuros + this.ValorDeOutrosAcrescimos + this.ValorDaVariacaoCambial;
+      this.ValorParaRecebimento = this.Recebimentos.Sum(c => c.ValorParaRecebimento);
     }
 
     public void Valida(IEnumerable<ContaContabilDTO> contasContabeis)

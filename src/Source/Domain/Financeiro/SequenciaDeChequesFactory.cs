@@ -11,7 +11,6 @@ namespace Domain.Financeiro {
             for (int numero = bo.NumeroInicial; numero <= bo.NumeroFinal; numero++) {
                 var cheque = new ChequeBO();
                 bo.AdicionaCheque(cheque);
-                cheque.IdSequencia = bo.Id;
                 cheque.Numero = numero;
                 cheque.Situacao = "Não emitido";
             }
