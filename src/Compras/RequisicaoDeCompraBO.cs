@@ -141,7 +141,8 @@ namespace Domain.Compras
             Titulo = requisicaoDTO.Titulo;
             TimeStamp = requisicaoDTO.TimeStamp;
 
-            var itensExistentesPorId = Itens.ToDictionary(i => i.Id);
+            var itensExistentesPorId = Itens.Where(i => i.Id != 0).ToDictionary(i => i.Id);
+            foreach (var item in Itens) this.PropertyChanged -= item.RequisicaoChanged;
             Itens.Clear();
 
             foreach (var itemDTO in requisicaoDTO.Itens)

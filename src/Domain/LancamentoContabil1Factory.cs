@@ -440,7 +440,7 @@ namespace Domain.ContabilidadeGerencial
 			{
 				DataReferencia = romaneio.DataDaSaida.Date,
 				Historico = string.Format("EMBARQUE DE {0} Kg DE {1} DE {2} PARA {3} {4} (CUSTO R$ {5}/Kg)",
-                    romaneio.PesoLiquidoFinalOrigem, romaneio.NomeDoItemDeEstoque, romaneio.CaptionDoLocalDeOrigem, 
+                    peso, romaneio.NomeDoItemDeEstoque, romaneio.CaptionDoLocalDeOrigem, 
 					romaneio.NomeDoCliente, romaneio.NomeDoLocalDeDestino, romaneio.PrecoDePauta).Truncate(150),
 				NumeroDocumento = "ORIGEM: NF " + romaneio.NumeroNotaFiscalOrigem + ", DESTINO: NF " + romaneio.NumeroNotaFiscalDestino,
 				IdAnoAgricola = romaneio.IdAnoAgricola,
@@ -956,7 +956,7 @@ namespace Domain.ContabilidadeGerencial
 
 					LancamentoContabilDTO provisaoDeJuros = titulo.Origem == "Financiamento"
 						? provisoes.FirstOrDefault(p => p.Origem == "Financiamento - Provisão Juros" && p.IdOrigem == titulo.IdOrigem)
-						: provisoes.FirstOrDefault(p => p.Origem == "ProvisaoDeJuros");
+						: provisoes.FirstOrDefault(p => p.Origem == "ProvisaoDeJuros" && p.IdOrigem == titulo.Id);
 
 					if (provisaoDeJuros == null)
 					{

@@ -188,9 +188,9 @@ namespace Domain.Financeiro
             {
                 if (this.idMunicipio == value) { return; }
                 this.idMunicipio = value;
+                this.municipio = null;
                 this.OnPropertyChanged(HelperBO.GetPropertyName(() => this.Municipio));
                 this.OnPropertyChanged(HelperBO.GetPropertyName(() => this.IdMunicipio));
-                this.municipio = null;
             }
         }
         public string Cep
@@ -430,9 +430,9 @@ namespace Domain.Financeiro
             {
                 if (this.idUnidadeDeNegocio == value) { return; }
                 this.idUnidadeDeNegocio = value;
+                this.unidadeDeNegocio = null;
                 this.OnPropertyChanged(HelperBO.GetPropertyName(() => this.UnidadeDeNegocio));
                 this.OnPropertyChanged(HelperBO.GetPropertyName(() => this.IdUnidadeDeNegocio));
-                this.unidadeDeNegocio = null;
             }
         }
         public string EmailNFe
@@ -655,7 +655,7 @@ namespace Domain.Financeiro
             this.TimeStamp = cliforDTO.TimeStamp;
 
             //categorias
-            var categoriasIndex = this.Categorias.ToDictionary(c => c.Id);
+            var categoriasIndex = this.Categorias.ToDictionary(c => c.IdCategoria);
             this.RemoveCategorias(this.Categorias.ToList());
             foreach (var idCat in cliforDTO.IdsCategorias)
             {
@@ -665,7 +665,7 @@ namespace Domain.Financeiro
             }
 
             //contasCorrentes
-            var contasIndex = this.ContasCorrentes.ToDictionary(c => c.Id);
+            var contasIndex = this.ContasCorrentes.Where(c => c.Id != 0).ToDictionary(c => c.Id);
             this.RemoveContasCorrentes(this.ContasCorrentes.ToList());
             foreach (var conta in cliforDTO.ContasCorrentes)
             {
@@ -784,9 +784,9 @@ namespace Domain.Financeiro
                 {
                     if (this.idBanco == value) { return; }
                     this.idBanco = value;
+                    this.banco = null;
                     this.OnPropertyChanged(HelperBO.GetPropertyName(() => this.Banco));
                     this.OnPropertyChanged(HelperBO.GetPropertyName(() => this.IdBanco));
-                    this.banco = null;
                 }
             }
             public string CodigoAgencia

@@ -26,25 +26,25 @@ namespace Domain.Graos
         public int IdItemDeEstoque
         {
             get { return this.idItemDeEstoque; }
-            set { if (this.idItemDeEstoque == value) return; this.idItemDeEstoque = value; this.OnPropertyChanged(nameof(ItemDeEstoque)); this.OnPropertyChanged(nameof(IdItemDeEstoque)); this.itemDeEstoque = null; }
+            set { if (this.idItemDeEstoque == value) return; this.idItemDeEstoque = value; this.itemDeEstoque = null; this.OnPropertyChanged(nameof(ItemDeEstoque)); this.OnPropertyChanged(nameof(IdItemDeEstoque)); }
         }
 
         public int Ano
         {
             get { return this.ano; }
-            set { if (this.ano == value) return; this.ano = value; this.OnPropertyChanged(nameof(Quinzena)); this.OnPropertyChanged(nameof(Ano)); this.quinzena = null; }
+            set { if (this.ano == value) return; this.ano = value; this.quinzena = null; this.OnPropertyChanged(nameof(Quinzena)); this.OnPropertyChanged(nameof(Ano)); }
         }
 
         public int Mes
         {
             get { return this.mes; }
-            set { if (this.mes == value) return; this.mes = value; this.OnPropertyChanged(nameof(Quinzena)); this.OnPropertyChanged(nameof(Mes)); this.quinzena = null; }
+            set { if (this.mes == value) return; this.mes = value; this.quinzena = null; this.OnPropertyChanged(nameof(Quinzena)); this.OnPropertyChanged(nameof(Mes)); }
         }
 
         public int NumeroDaQuinzena
         {
             get { return this.numeroDaQuinzena; }
-            set { if (this.numeroDaQuinzena == value) return; this.numeroDaQuinzena = value; this.OnPropertyChanged(nameof(Quinzena)); this.OnPropertyChanged(nameof(NumeroDaQuinzena)); this.quinzena = null; }
+            set { if (this.numeroDaQuinzena == value) return; this.numeroDaQuinzena = value; this.quinzena = null; this.OnPropertyChanged(nameof(Quinzena)); this.OnPropertyChanged(nameof(NumeroDaQuinzena)); }
         }
 
         private int entradas;

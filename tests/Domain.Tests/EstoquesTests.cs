@@ -125,12 +125,13 @@ namespace Domain.Tests
             var transferencia = new TransferenciaDeEstoqueBO { Repositorio = repositorio };
             var erro = Assert.Throws<Exception>(() => transferencia.Valida()).Message;
             Assert.Equal(new[] { "Local de origem não informado!", "Local de destino não informado!", "Local de destino igual ao de origem!",
-                "Item de estoque não informado!", "Número do lote não informado!", "Data de referência não informada!", "Quantidade inválida!" },
+                "Item de estoque não informado!", "Data de referência não informada!", "Quantidade inválida!" },
                 erro.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
 
-            transferencia.Atualiza(new TransferenciaDeEstoqueDTO { IdLocalDeOrigem = 1, IdLocalDeDestino = 2, IdItemDeEstoque = 5, NumeroDoLote = "L1", DataReferencia = Dia, Quantidade = 3 });
-            Assert.Equal("Transferência entre empresas não permitida!" + Environment.NewLine, Assert.Throws<Exception>(() => transferencia.Valida()).Message);
+            transferencia.Atualiza(new TransferenciaDeEstoqueDTO { IdLocalDeOrigem = 1, IdLocalDeDestino = 2, IdItemDeEstoque = 5, DataReferencia = Dia, Quantidade = 3 });
+            Assert.Equal("Transferência entre empresas não permitida!" + Environment.NewLine + "Número do lote não informado!" + Environment.NewLine, Assert.Throws<Exception>(() => transferencia.Valida()).Message);
             repositorio.ParametrosDeSistema.ValorDeParametroAsBool("PERMITE_TRANSFERENCIAS_ENTRE_EMPRESAS").Returns(true);
+            transferencia.NumeroDoLote = "L1";
             transferencia.Valida();
         }
 

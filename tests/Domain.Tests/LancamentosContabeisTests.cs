@@ -208,7 +208,7 @@ namespace Domain.Tests
         {
             var provisao = new LancamentoContabilBO { Valor = 90 };
             provisao.AdicionaPartida(new LancamentoContabilBO.Partida { IdContaContabil = 80, ValorDebito = 90 });
-            var provisaoDTO = new LancamentoContabilDTO { Origem = "ProvisaoDeJuros", Valor = 90 };
+            var provisaoDTO = new LancamentoContabilDTO { Origem = "ProvisaoDeJuros", IdOrigem = 5, Valor = 90 };
             provisaoDTO.Partidas.Add(new LancamentoContabilDTO.Partida { IdContaContabil = 80, ValorDebito = 90 });
             for (var conta = 81; conta <= 83; conta++)
             {

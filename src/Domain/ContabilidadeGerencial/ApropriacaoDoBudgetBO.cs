@@ -106,7 +106,8 @@ namespace Domain.ContabilidadeGerencial
             IdOrigem = apropriacaoDTO.IdOrigem;
             Origem = apropriacaoDTO.Origem;
             Valor = apropriacaoDTO.Valor;
-            var dictItens = Itens.ToDictionary(i => i.Id);
+            var dictItens = Itens.Where(i => i.Id != 0).ToDictionary(i => i.Id);
+            foreach (var item in Itens) this.PropertyChanged -= item.ApropriacaoChanged;
             Itens.Clear();
             foreach (var itemDTO in apropriacaoDTO.Itens)
             {

@@ -26,10 +26,9 @@ namespace Domain.ControleAgricola
                 if (idFornecedor == value) return;
 
                 idFornecedor = value;
+                fornecedor = null;
                 this.OnPropertyChanged(nameof(Fornecedor));
                 this.OnPropertyChanged(nameof(IdFornecedor));
-
-                fornecedor = null;
             }
         }
         public string NumeroContrato

@@ -103,9 +103,9 @@ namespace Domain.Estoques
                 }
 
                 idContaMercadoriasAReceber = value;
+                contaDeMercadoriasAReceber = null;
                 OnPropertyChanged(nameof(ContaDeMercadoriasAReceber));
                 OnPropertyChanged(nameof(IdContaMercadoriasAReceber));
-                contaDeMercadoriasAReceber = null;
             }
         }
 

@@ -43,9 +43,9 @@ namespace Domain.Estoques
                 }
 
                 idLocalDeOrigem = value;
+                localDeOrigem = null;
                 OnPropertyChanged(nameof(LocalDeOrigem));
                 OnPropertyChanged(nameof(IdLocalDeOrigem));
-                localDeOrigem = null;
             }
         }
 
@@ -65,9 +65,9 @@ namespace Domain.Estoques
                 }
 
                 idLocalDeDestino = value;
+                localDeDestino = null;
                 OnPropertyChanged(nameof(LocalDeDestino));
                 OnPropertyChanged(nameof(IdLocalDeDestino));
-                localDeDestino = null;
             }
         }
 
@@ -87,9 +87,9 @@ namespace Domain.Estoques
                 }
 
                 idItemDeEstoque = value;
+                itemDeEstoque = null;
                 OnPropertyChanged(nameof(ItemDeEstoque));
                 OnPropertyChanged(nameof(IdItemDeEstoque));
-                itemDeEstoque = null;
             }
         }
 
@@ -256,6 +256,7 @@ namespace Domain.Estoques
             }
 
             if (!IsPermiteTransferenciasEntreEmpresas
+                && IdLocalDeOrigem != 0 && IdLocalDeDestino != 0
                 && LocalDeDestino.IdEmpresa != LocalDeOrigem.IdEmpresa)
             {
                 mensagem.AppendLine("Transferência entre empresas não permitida!");
@@ -266,7 +267,8 @@ namespace Domain.Estoques
                 mensagem.AppendLine("Item de estoque não informado!");
             }
 
-            if (ItemDeEstoque != null
+            if (IdItemDeEstoque != 0
+                && ItemDeEstoque != null
                 && ItemDeEstoque.ControlarEstoquePorLote
                 && string.IsNullOrEmpty(NumeroDoLote))
             {

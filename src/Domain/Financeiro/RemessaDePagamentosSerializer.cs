@@ -443,7 +443,7 @@ namespace Domain.Financeiro {
                     registro += titulo.InscricaoDoFavorecido.PadLeft(15, '0');
                     registro += titulo.NomeDoFavorecido.Truncate(40).PadRight(40);
                     registro += titulo.TipoDeInscricaoDoBeneficiarioFinal;
-                    registro += (titulo.TipoDeInscricaoDoBeneficiarioFinal ?? string.Empty).PadLeft(15, '0');
+                    registro += (titulo.InscricaoDoBeneficiarioFinal ?? string.Empty).PadLeft(15, '0');
                     registro += titulo.NomeDoBeneficiarioFinal.Truncate(40).PadRight(40);
                     registro += new string(' ', 53);
                     sb.AppendLine(registro);
@@ -702,8 +702,8 @@ namespace Domain.Financeiro {
             return sb.ToString();
         }
 
-        private int decimalParaInteiro(decimal valor) {
-            return (int)decimal.Round(valor * 100M, 0);
+        private long decimalParaInteiro(decimal valor) {
+            return (long)decimal.Round(valor * 100M, 0);
         }
     }
 }

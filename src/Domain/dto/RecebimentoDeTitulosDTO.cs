@@ -550,7 +550,7 @@ namespace Domain.dto
         }
         catch (Exception exception)
         {
-          sb.Append(exception.Message);
+          sb.AppendLine(exception.Message);
         }
       }
 
@@ -562,7 +562,7 @@ namespace Domain.dto
         }
         catch (Exception exception)
         {
-          sb.Append(exception.Message);
+          sb.AppendLine(exception.Message);
         }
       }
 
@@ -574,7 +574,7 @@ namespace Domain.dto
         }
         catch (Exception exception)
         {
-          sb.Append(exception.Message);
+          sb.AppendLine(exception.Message);
         }
       }
 
@@ -586,7 +586,7 @@ namespace Domain.dto
         }
         catch (Exception exception)
         {
-          sb.Append(exception.Message);
+          sb.AppendLine(exception.Message);
         }
       }
 

@@ -395,7 +395,9 @@ namespace Domain.entity
             destino.Capacidade = origem.Capacidade;
             destino.Caption = origem.Caption;
             destino.Id = origem.Id;
+            destino.IdEmpresa = origem.IdEmpresa;
             destino.IdItemDeEstoque = origem.IdItemDeEstoque;
+            destino.IdOrigem = origem.IdOrigem;
             destino.IdUnidade = origem.idUnidade;
             destino.IdUnidadeDeMedida = origem.IdUnidadeDeMedida;
             destino.IdUnidadeDeMedidaDoProduto = origem.IdUnidadeDeMedidaDoProduto;
@@ -404,6 +406,7 @@ namespace Domain.entity
             destino.NomeDaUnidadeDeMedida = origem.NomeDaUnidadeDeMedida;
             destino.NomeDoAnoAgricola = origem.NomeDoAnoAgricola;
             destino.NomeDoItemDeEstoque = origem.NomeDoItemDeEstoque;
+            destino.Origem = origem.Origem;
             destino.Periodo = origem.Periodo;
             destino.QuantidadeProduzida = origem.QuantidadeProduzida;
             destino.Safra = origem.Safra;

@@ -6,10 +6,11 @@ namespace Infra.TypeExtension
 {
     public static class StringExtension
     {
-        // Os dígitos do texto como inteiro ("1234-" dá 1234); zero quando não há dígitos.
+        // Os dígitos do texto como inteiro ("1234-" dá 1234); zero quando não há dígitos ou quando não cabem num inteiro.
         public static int ToInt(this string texto)
         {
-            return (int)texto.ToLong();
+            int.TryParse(texto.RemoveNonNumericChars(), out var numero);
+            return numero;
         }
 
         // Os dígitos do texto como inteiro longo; zero quando não há dígitos.

@@ -321,19 +321,19 @@ namespace Domain.dto
             {
                 var retorno = new List<int>();
 
-                if (ClassificacaoDesconto.IdCentroDeCusto.HasValue)
+                if (ClassificacaoDesconto?.IdCentroDeCusto.HasValue == true)
                     retorno.Add(ClassificacaoDesconto.IdCentroDeCusto.Value);
 
-                if (ClassificacaoMulta.IdCentroDeCusto.HasValue)
+                if (ClassificacaoMulta?.IdCentroDeCusto.HasValue == true)
                     retorno.Add(ClassificacaoMulta.IdCentroDeCusto.Value);
 
-                if (ClassificacaoJuros.IdCentroDeCusto.HasValue)
+                if (ClassificacaoJuros?.IdCentroDeCusto.HasValue == true)
                     retorno.Add(ClassificacaoJuros.IdCentroDeCusto.Value);
 
-                if (ClassificacaoOutrosAcrescimos.IdCentroDeCusto.HasValue)
+                if (ClassificacaoOutrosAcrescimos?.IdCentroDeCusto.HasValue == true)
                     retorno.Add(ClassificacaoOutrosAcrescimos.IdCentroDeCusto.Value);
 
-                if (ClassificacaoVariacaoCambial.IdCentroDeCusto.HasValue)
+                if (ClassificacaoVariacaoCambial?.IdCentroDeCusto.HasValue == true)
                     retorno.Add(ClassificacaoVariacaoCambial.IdCentroDeCusto.Value);
 
                 if (retorno.Any())

@@ -136,9 +136,9 @@ namespace Domain.Racoes
 					return;
 				}
 				idLocalDeArmazenagem = value;
+				localDeArmazenagem = null;
 				OnPropertyChanged(nameof(LocalDeArmazenagem));
 				OnPropertyChanged(nameof(IdLocalDeArmazenagem));
-				localDeArmazenagem = null;
 			}
 		}
 

@@ -71,9 +71,9 @@ namespace Domain.Racoes
 					return;
 				}
 				dataDeProducao = value;
+				anoAgricola = null;
 				OnPropertyChanged(nameof(AnoAgricola));
 				OnPropertyChanged(nameof(DataDeProducao));
-				anoAgricola = null;
 			}
 		}
 
@@ -93,9 +93,9 @@ namespace Domain.Racoes
 					return;
 				}
 				idItemDeEstoque = value;
+				itemDeEstoque = null;
 				OnPropertyChanged(nameof(ItemDeEstoque));
 				OnPropertyChanged(nameof(IdItemDeEstoque));
-				itemDeEstoque = null;
 			}
 		}
 
@@ -310,6 +310,7 @@ namespace Domain.Racoes
 			TimeStamp = bateladaDTO.TimeStamp;
 
 			// Elimina as informaçãoes eventualmente já existentes sobre os destinos
+			foreach (Destino destino in Destinos) PropertyChanged -= new PropertyChangedEventHandler(destino.BateladaChanged);
 			Destinos.Clear();
 
 			// Atualiza os destinos de racão da batelada
@@ -504,7 +505,7 @@ namespace Domain.Racoes
 				IdEmpresa = idEmpresa,
 				IdAnoAgricola = AnoAgricola.Id,
 				DataReferencia = DataDeProducao,
-				Historico = string.Format("Produção de {0} Kg de {1} em {2:dd/MM/yyyy}", QuantidadeAProduzir, ItemDeEstoque.Nome, DataDeProducao),
+				Historico = string.Format("Produção de {0} Kg de {1} em {2:dd/MM/yyyy}", QuantidadeProduzida, ItemDeEstoque.Nome, DataDeProducao),
 				Valor = entradaDeEstoque.Valor,
 				NumeroDocumento = string.Format("Batelada {0}", NumeroDaBatelada),
 

@@ -99,9 +99,9 @@ namespace Domain.Compras
 				if (this.idEmpresa == value) return;
 
 				this.idEmpresa = value;
+				this.empresa = null;
 				this.OnPropertyChanged("Empresa");
 				this.OnPropertyChanged("IdEmpresa");
-				this.empresa = null;
 			}
 		}
 		public int IdFornecedor
@@ -115,9 +115,9 @@ namespace Domain.Compras
 				if (this.idFornecedor == value) return;
 
 				this.idFornecedor = value;
+				this.fornecedor = null;
 				this.OnPropertyChanged("Fornecedor");
 				this.OnPropertyChanged("IdFornecedor");
-				this.fornecedor = null;
 			}
 		}
 		public string EnderecoDeEntrega
@@ -667,6 +667,7 @@ namespace Domain.Compras
 				if (this.idMoeda == value) return;
 
 				this.idMoeda = value;
+				this.documentoEmMoedaEstrangeira = null;
 				this.OnPropertyChanged("DocumentoEmMoedaEstrangeira");
 				this.OnPropertyChanged("IdMoeda");
 
@@ -782,9 +783,9 @@ namespace Domain.Compras
 				if (Nullable.Equals(this.idEmpenho, value)) return;
 
 				this.idEmpenho = value;
+				this.empenho = null;
 				this.OnPropertyChanged("Empenho");
 				this.OnPropertyChanged("IdEmpenho");
-				this.empenho = null;
 			}
 		}
 		public int? IdAnoAgricola
@@ -867,6 +868,8 @@ namespace Domain.Compras
 					return null;
 
 				this.empenho = repositorio.Empenhos.ConsultaEmpenho(this.idEmpenho.Value);
+				if (this.empenho == null)
+					throw new Exception("Empenho não encontrado!");
 				this.empenho.Repositorio = this.repositorio;
 				return this.empenho;
 			}
@@ -1035,8 +1038,9 @@ namespace Domain.Compras
 			//	          E  
 			// O Valor Líquido é o valor dos itens com os descontos
 
-			var itensAtuais = Itens.ToDictionary(i => i.Id);
+			var itensAtuais = Itens.Where(i => i.Id != 0).ToDictionary(i => i.Id);
 
+			foreach (var item in Itens) this.PropertyChanged -= item.OrdemChanged;
 			Itens.Clear();
 
 			foreach (OrdemDeCompraDTO.Item i in ordemDTO.Itens)
@@ -1083,8 +1087,9 @@ namespace Domain.Compras
 
 			}
 
-			var parcelasAtuais = Parcelas.ToDictionary(p => p.Id);
+			var parcelasAtuais = Parcelas.Where(p => p.Id != 0).ToDictionary(p => p.Id);
 
+			foreach (var parcela in Parcelas) this.PropertyChanged -= parcela.OrdemChanged;
 			Parcelas.Clear();
 
 			foreach (OrdemDeCompraDTO.Parcela p in ordemDTO.Parcelas)
@@ -1477,9 +1482,9 @@ namespace Domain.Compras
 					if (this.idUnidadeDeMedida == value) return;
 
 					this.idUnidadeDeMedida = value;
+					this.unidadeDeMedida = null;
 					this.OnPropertyChanged("UnidadeDeMedida");
 					this.OnPropertyChanged("IdUnidadeDeMedida");
-					this.unidadeDeMedida = null;
 				}
 			}
 			public string Prioridade

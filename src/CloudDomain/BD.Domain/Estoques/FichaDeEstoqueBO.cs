@@ -392,10 +392,10 @@ namespace Domain.Estoques
                 if (this.idLocalDeArmazenagem != value)
                 {
                     this.idLocalDeArmazenagem = value;
+                    this.localDeArmazenagem = null;
                     this.OnPropertyChanged(nameof(LocalDeArmazenagem));
                     this.OnPropertyChanged(nameof(MovimentosDeEstoque));
                     this.OnPropertyChanged(nameof(IdLocalDeArmazenagem));
-                    this.localDeArmazenagem = null;
                 }
 			}
 		}
@@ -407,10 +407,10 @@ namespace Domain.Estoques
                 if (this.idItemDeEstoque != value)
                 {
                     this.idItemDeEstoque = value;
+                    this.itemDeEstoque = null;
                     this.OnPropertyChanged(nameof(ItemDeEstoque));
                     this.OnPropertyChanged(nameof(MovimentosDeEstoque));
                     this.OnPropertyChanged(nameof(IdItemDeEstoque));
-                    this.itemDeEstoque = null;
                 }
 			}
 		}
@@ -573,9 +573,9 @@ namespace Domain.Estoques
                         IdUnidadeDeMedida = i.IdUnidadeDeMedida,
                         IdUnidadeDeVolume = i.IdUnidadeDeVolume,
                         IdUsuario = i.IdUsuario,
-                        Multiplo = decimal.One,
+                        Multiplo = i.Multiplo,
                         Natureza = i.Natureza,
-                        NumeroDeVolumes = decimal.One,
+                        NumeroDeVolumes = i.NumeroDeVolumes,
                         NumeroDocumento = i.NumeroDocumento,
                         NumeroDoLote = this.NumeroDoLote,
                         Origem = i.Origem,

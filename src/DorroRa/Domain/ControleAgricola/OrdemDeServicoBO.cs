@@ -61,9 +61,9 @@ namespace Domain.ControleAgricola
             {
                 if (this.idAnoAgricola == value) return;
                 this.idAnoAgricola = value;
+                this.anoAgricola = null;
                 OnPropertyChanged(nameof(AnoAgricola));
                 OnPropertyChanged(nameof(IdAnoAgricola));
-                this.anoAgricola = null;
             }
         }
 
@@ -140,9 +140,9 @@ namespace Domain.ControleAgricola
             {
                 if (this.idOperacaoAgricola == value) return;
                 this.idOperacaoAgricola = value;
+                this.operacao = null;
                 OnPropertyChanged(nameof(Operacao));
                 OnPropertyChanged(nameof(IdOperacaoAgricola));
-                this.operacao = null;
             }
         }
 
@@ -153,9 +153,9 @@ namespace Domain.ControleAgricola
             {
                 if (this.idCultura == value) return;
                 this.idCultura = value;
+                this.cultura = null;
                 OnPropertyChanged(nameof(Cultura));
                 OnPropertyChanged(nameof(IdCultura));
-                this.cultura = null;
             }
         }
 
@@ -266,8 +266,8 @@ namespace Domain.ControleAgricola
             {
                 if (Nullable.Equals(this.idContratoDeServico, value)) return;
                 this.idContratoDeServico = value;
-                OnPropertyChanged(nameof(IdContratoDeServico));
                 this.contratoDeServico = null;
+                OnPropertyChanged(nameof(IdContratoDeServico));
             }
         }
 
@@ -576,7 +576,8 @@ namespace Domain.ControleAgricola
             this.Vazao                  = ordemDTO.Vazao;
             this.VelocidadeDoVento      = ordemDTO.VelocidadeDoVento;
 
-            var lavourasEmBanco = this.Lavouras.ToDictionary(l => l.Id);
+            var lavourasEmBanco = this.Lavouras.Where(l => l.Id != 0).ToDictionary(l => l.Id);
+            foreach (var lavoura in this.Lavouras) PropertyChanged -= lavoura.OrdemChanged;
             this.Lavouras.Clear();
             foreach (var lavoura in ordemDTO.Lavouras)
             {
@@ -591,7 +592,8 @@ namespace Domain.ControleAgricola
                 this.AdicionaLavoura(alvo);
             }
 
-            var insumosEmBanco = this.Insumos.ToDictionary(i => i.Id);
+            var insumosEmBanco = this.Insumos.Where(i => i.Id != 0).ToDictionary(i => i.Id);
+            foreach (var insumo in this.Insumos) PropertyChanged -= insumo.OrdemChanged;
             this.Insumos.Clear();
             foreach (var insumo in ordemDTO.Insumos)
             {
@@ -610,6 +612,7 @@ namespace Domain.ControleAgricola
             }
 
             var maquinasEmBanco = this.Maquinas.ToDictionary(i => i.IdItemDeImobilizado);
+            foreach (var maquina in this.Maquinas) PropertyChanged -= maquina.OrdemChanged;
             this.Maquinas.Clear();
             foreach (var maquina in ordemDTO.Maquinas)
             {
@@ -623,6 +626,7 @@ namespace Domain.ControleAgricola
             }
 
             var operadoresEmBanco = this.Operadores.ToDictionary(i => i.IdOperador);
+            foreach (var operador in this.Operadores) PropertyChanged -= operador.OrdemChanged;
             this.Operadores.Clear();
             foreach (var operador in ordemDTO.Operadores)
             {
@@ -793,7 +797,7 @@ namespace Domain.ControleAgricola
             if (insumoDaOrdem == null)
                 throw new Exception($"O insumo {retirada.IdItemDeEstoque} não consta na ordem de serviço!");
 
-            if (retirada.Quantidade > insumoDaOrdem.SaldoARetirar + retirada.Quantidade * percentagemTolerancia)
+            if (retirada.Quantidade > insumoDaOrdem.SaldoARetirar + insumoDaOrdem.QuantidadeTotal * percentagemTolerancia)
                 throw new Exception("A quantidade retirada está acima do saldo da ordem!");
 
             var saldo = this.repositorio.SaldosDeEstoque.ConsultaSaldoAtual(retirada.IdLocalDeArmazenagem,
@@ -850,7 +854,7 @@ namespace Domain.ControleAgricola
                 var quantidadeTotalRetirasa = movimentosDaRetirada.Sum(m => m.Natureza == "SAIDA" ? m.Quantidade : -m.Quantidade);
                 var valorTotalRetirado      = movimentosDaRetirada.Sum(m => m.Natureza == "SAIDA" ? m.Valor : -m.Valor);
 
-                if (quantidadeTotalRetirasa <= 0)
+                if (quantidadeTotalRetirasa <= 0 || item.Quantidade > quantidadeTotalRetirasa)
                     throw new Exception("Devolução do material " + item.NomeDoItem + " excede a quantidade retirada!");
 
                 var custoDaDevolucao = valorTotalRetirado / quantidadeTotalRetirasa;
@@ -903,7 +907,7 @@ namespace Domain.ControleAgricola
             var quantidadeTotalRetirasa = movimentosDaRetirada.Sum(m => m.Natureza == "SAIDA" ? m.Quantidade : -m.Quantidade);
             var valorTotalRetirado      = movimentosDaRetirada.Sum(m => m.Natureza == "SAIDA" ? m.Valor : -m.Valor);
 
-            if (quantidadeTotalRetirasa <= 0)
+            if (quantidadeTotalRetirasa <= 0 || devolucao.Quantidade > quantidadeTotalRetirasa)
                 throw new Exception("Devolução do material excede a quantidade retirada!");
 
             var custoDaDevolucao = valorTotalRetirado / quantidadeTotalRetirasa;
@@ -1314,6 +1318,7 @@ namespace Domain.ControleAgricola
                 {
                     if (this.idLavoura == value) return;
                     this.idLavoura = value;
+                    this.lavoura = null;
                     OnPropertyChanged(nameof(Lavoura));
                     OnPropertyChanged(nameof(IdLavoura));
                 }
@@ -1401,6 +1406,7 @@ namespace Domain.ControleAgricola
                 {
                     if (this.idItemDeEstoque == value) return;
                     this.idItemDeEstoque = value;
+                    this.itemDeEstoque = null;
                     OnPropertyChanged(nameof(ItemDeEstoque));
                     OnPropertyChanged(nameof(IdItemDeEstoque));
                 }
@@ -1608,9 +1614,9 @@ namespace Domain.ControleAgricola
                 {
                     if (this.idOperador == value) return;
                     this.idOperador = value;
+                    this.cadastroDoOperador = null;
                     OnPropertyChanged(nameof(CadastroDoOperador));
                     OnPropertyChanged(nameof(IdOperador));
-                    this.cadastroDoOperador = null;
                 }
             }
 
@@ -1739,9 +1745,9 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.idMaquina, value)) return;
                     this.idMaquina = value;
+                    this.maquinaDoApontamento = null;
                     OnPropertyChanged(nameof(MaquinaDoApontamento));
                     OnPropertyChanged(nameof(IdMaquina));
-                    this.maquinaDoApontamento = null;
                 }
             }
 
@@ -1829,9 +1835,9 @@ namespace Domain.ControleAgricola
                 {
                     if (Nullable.Equals(this.idCombustivel, value)) return;
                     this.idCombustivel = value;
+                    this.combustivel = null;
                     OnPropertyChanged(nameof(Combustivel));
                     OnPropertyChanged(nameof(IdCombustivel));
-                    this.combustivel = null;
                 }
             }
 
@@ -1954,6 +1960,10 @@ namespace Domain.ControleAgricola
                     if (!this.HorimetroFinal.HasValue)
                     {
                         erros.AppendLine("Leitura do horímetro/odômetro não informada!");
+                    }
+                    else if (!this.IdMaquina.HasValue)
+                    {
+                        erros.AppendLine("Máquina não informada!");
                     }
                     else
                     {

@@ -38,10 +38,10 @@ namespace Domain.ContabilidadeGerencial
                     return;
 
                 idAnoAgricola = value;
+                anoAgricola = null;
                 OnPropertyChanged(nameof(AnoAgricola));
                 OnPropertyChanged(nameof(Cultura));
                 OnPropertyChanged(nameof(IdAnoAgricola));
-                anoAgricola = null;
             }
         }
 
@@ -54,9 +54,9 @@ namespace Domain.ContabilidadeGerencial
                     return;
 
                 idCultura = value;
+                cultura = null;
                 OnPropertyChanged(nameof(Cultura));
                 OnPropertyChanged(nameof(IdCultura));
-                cultura = null;
             }
         }
 

@@ -651,7 +651,7 @@ namespace Domain.dto
             }
         }
 
-        public bool ContemBateladasDeRacao => Detalhes.Any(d => d.Origem == "ProducaoDeRacao");
+        public bool ContemBateladasDeRacao => Detalhes != null && Detalhes.Any(d => d.Origem == "ProducaoDeRacao");
 
         public DateTime? DataInicial
         {
@@ -681,7 +681,7 @@ namespace Domain.dto
             const long MaximoDecimal = 999999999999;
             const long MinimoDecimal = -999999999999;
 
-            detalhe.QuantidadeSaldo = detalheAnterior.QuantidadeSaldo;
+            detalhe.QuantidadeSaldo = detalheAnterior.QuantidadeSaldo ?? 0;
             detalhe.ValorSaldo = detalheAnterior.ValorSaldo ?? 0;
 
             if (detalhe.QuantidadeEntrada.HasValue)
