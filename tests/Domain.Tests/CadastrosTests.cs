@@ -25,6 +25,14 @@ namespace Domain.Tests
             return nomes;
         }
 
+        // O que um ouvinte lê quando é avisado de que a propriedade mudou.
+        internal static List<object> LidoAoAvisar(INotifyPropertyChanged objeto, string propriedade, Func<object> le)
+        {
+            var lidos = new List<object>();
+            objeto.PropertyChanged += (s, e) => { if (e.PropertyName == propriedade) lidos.Add(le()); };
+            return lidos;
+        }
+
         [Fact]
         public void AtualizaTomaOsValoresDoDtoENotificaSoOQueMudou()
         {
@@ -85,6 +93,13 @@ namespace Domain.Tests
 
             granja.IdLocalDeArmazenagem = 4;
             Assert.Equal("Local de armazenagem não encontrado!", Assert.Throws<Exception>(() => granja.LocalDeArmazenagem).Message);
+            var outro = new LocalDeArmazenagemBO { Id = 6 };
+            repositorio.LocaisDeArmazenagem.ConsultaLocal(6).Returns(outro);
+            granja.IdLocalDeArmazenagem = 3;
+            Assert.Same(local, granja.LocalDeArmazenagem);
+            var lidos = LidoAoAvisar(granja, nameof(GranjaBO.LocalDeArmazenagem), () => granja.LocalDeArmazenagem);
+            granja.IdLocalDeArmazenagem = 6;
+            Assert.Same(outro, Assert.Single(lidos));
             Assert.Equal("Falha ao acessar o repósitorio de centros de custos!",
                 Assert.Throws<Exception>(() => new GranjaBO().CentrosDeCustos).Message);
         }
@@ -92,11 +107,12 @@ namespace Domain.Tests
         [Fact]
         public void ClonaCopiaOsValores()
         {
-            var centro = new CentroDeCusto { Id = 4, Nome = "Lavoura", IdUnidade = 2, Unidade = new UnidadeDeNegocioDTO { Nome = "Sede" }, Capacidade = 10, PercentagemParaRateio = 50 };
+            var centro = new CentroDeCusto { Id = 4, Nome = "Lavoura", IdUnidade = 2, Unidade = new UnidadeDeNegocioDTO { Nome = "Sede" }, Capacidade = 10, PercentagemParaRateio = 50, IdEmpresa = 1, Origem = "Lavoura", IdOrigem = 7 };
             var clone = centro.Clona();
             Assert.NotSame(centro, clone);
             Assert.Equal(new object[] { 4, "Lavoura", 2, "Sede - Lavoura", 10m, 50m },
                 new object[] { clone.Id, clone.Nome, clone.IdUnidade, clone.NomeDaUnidadeECentro, clone.Capacidade, clone.PercentagemParaRateio });
+            Assert.Equal(new object[] { 1, "Lavoura", 7 }, new object[] { clone.IdEmpresa, clone.Origem, clone.IdOrigem });
 
             var filtro = new FiltroDoDemonstrativoDeCustosDeProducaoDTO { IdMoeda = 1, IdItemDeEstoque = 8, Ordem = "Data", IdsCentrosDeCustosSelecionados = new List<int> { 1, 2 } };
             var copia = filtro.Clona();

@@ -43,6 +43,9 @@ namespace Domain.Tests
             Assert.Equal(new[] { "Item 1", "Item 2" }, requisicao.Itens.Select(i => i.NomeDoItem));
             requisicao.Id = 10;
             Assert.All(requisicao.Itens, i => Assert.Equal(10, i.IdRequisicaoDeCompra));
+            requisicao.Atualiza(RequisicaoDTO(0, 0));
+            requisicao.Atualiza(RequisicaoDTO(0, 0));
+            Assert.Equal(2, requisicao.Itens.Count);
 
             requisicao.Cancela();
             Assert.Equal(new[] { "Data de emissão inválida!", "Empresa não informada!", "Alteração de situação não permitida!" },

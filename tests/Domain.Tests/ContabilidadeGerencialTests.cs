@@ -63,6 +63,15 @@ namespace Domain.Tests
 
             Assert.Equal("900:100.00: 950::33.33 950::33.33 950::33.34", Partidas(ajuste));
             ajuste.Valida();
+
+            Assert.Equal("2025/2026", ativacao.AnoAgricola.AnoFormatado);
+            repositorio.AnosAgricolas.ConsultaAno(4).Returns(new AnoAgricolaBO { Id = 4 });
+            repositorio.Culturas.Consulta(5).Returns(new CulturaBO { Id = 5 });
+            var anos = CadastrosTests.LidoAoAvisar(ativacao, nameof(ativacao.AnoAgricola), () => ativacao.AnoAgricola.Id);
+            var culturas = CadastrosTests.LidoAoAvisar(ativacao, nameof(ativacao.Cultura), () => ativacao.Cultura.Id);
+            ativacao.IdAnoAgricola = 4;
+            ativacao.IdCultura = 5;
+            Assert.Equal(new object[] { 4, 2, 5 }, anos.Concat(culturas));
         }
 
         [Fact]
@@ -143,6 +152,12 @@ namespace Domain.Tests
             apropriacao.Id = 6;
             Assert.All(apropriacao.Itens, i => Assert.Equal(6, i.IdApropriacao));
             Assert.Same(repositorio, primeiro.Repositorio);
+
+            var novos = Apropriacao();
+            novos.Itens.ForEach(i => i.Id = 0);
+            apropriacao.Atualiza(novos);
+            apropriacao.Atualiza(novos);
+            Assert.Equal(new[] { "0:10:60", "0:11:40" }, apropriacao.Itens.Select(i => $"{i.Id}:{i.IdConta}:{i.Valor}"));
         }
 
         [Fact]

@@ -80,6 +80,12 @@ namespace Domain.Tests
             Assert.Same(lavoura, ordem.Lavouras[0]);
             Assert.Same(maquina, ordem.Maquinas[0]);
             Assert.Equal(new[] { 5 }, ordem.IdsItensDeEstoque);
+            Assert.Equal("Herbicida 5", ordem.Insumos[0].ItemDeEstoque.Nome);
+            var outra = OrdemDTO();
+            outra.Lavouras[0].IdLavoura = 3;
+            outra.Insumos[0].IdItemDeEstoque = 6;
+            ordem.Atualiza(outra, 9);
+            Assert.Equal(new object[] { 103, "Herbicida 6" }, new object[] { lavoura.Lavoura.IdCentroDeCusto, ordem.Insumos[0].ItemDeEstoque.Nome });
             ordem.Id = 51;
             Assert.All(ordem.Lavouras, l => Assert.Equal(51, l.IdOrdemDeServico));
             Assert.Equal(51, ordem.Operadores[0].IdOrdemDeServico);
@@ -195,6 +201,9 @@ namespace Domain.Tests
             var entrada = Assert.Single(ordem.DevolveEstoques(Movimentacao(4)));
             Assert.Equal(new object[] { "ENTRADA", 4m, 40m, 10m, 6 }, new object[] { entrada.Natureza, entrada.Quantidade, entrada.Valor, entrada.CustoMedio, entrada.IdLocal });
             Assert.Equal(15m, ordem.DevolveEstoque(new DevolucaoDeInsumoIncluida { DataReferencia = Emissao, IdLocalDeArmazenagem = 6, IdItemDeEstoque = 5, Quantidade = 1.5m }).Valor);
+            Assert.Equal("Devolução do material Herbicida excede a quantidade retirada!", Assert.Throws<Exception>(() => ordem.DevolveEstoques(Movimentacao(21))).Message);
+            Assert.Equal("Devolução do material excede a quantidade retirada!",
+                Assert.Throws<Exception>(() => ordem.DevolveEstoque(new DevolucaoDeInsumoIncluida { DataReferencia = Emissao, IdLocalDeArmazenagem = 6, IdItemDeEstoque = 5, Quantidade = 21 })).Message);
 
             repositorio.MovimentosDeEstoque.Lista("Ordem de serviço", 50).Returns(new List<MovimentoDeEstoqueBO>());
             Assert.Equal("Devolução do material Herbicida excede a quantidade retirada!", Assert.Throws<Exception>(() => ordem.DevolveEstoques(Movimentacao(4))).Message);
@@ -295,6 +304,13 @@ namespace Domain.Tests
             contrato.IdFornecedor = 45;
             Assert.Equal(new[] { "Fornecedor", "IdFornecedor" }, nomes);
             Assert.Equal("Fornecedor 45 não encontrado!", Assert.Throws<Exception>(() => contrato.Fornecedor).Message);
+            var outro = new ClienteFornecedorBO { Nome = "Pulverizadora" };
+            repositorio.ClientesFornecedores.Consulta(46).Returns(outro);
+            contrato.IdFornecedor = 46;
+            Assert.Same(outro, contrato.Fornecedor);
+            var lidos = CadastrosTests.LidoAoAvisar(contrato, nameof(contrato.Fornecedor), () => contrato.Fornecedor);
+            contrato.IdFornecedor = 44;
+            Assert.Same(fornecedor, Assert.Single(lidos));
         }
     }
 }

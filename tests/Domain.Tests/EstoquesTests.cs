@@ -63,6 +63,8 @@ namespace Domain.Tests
             var entrada = Item(1, 0, "ENTRADA", 10, 300);
             var consumo = Item(2, 1, "SAIDA", 5, 50, "ConsumoDeRacao");
             var nova = Item(0, 1, "SAIDA", 5, 40, "Transferência");
+            consumo.Multiplo = 50;
+            consumo.NumeroDeVolumes = 2;
             var ficha = Ficha(repositorio, nova, consumo, entrada);
 
             var eventos = ficha.Recalcula();
@@ -79,6 +81,7 @@ namespace Domain.Tests
 
             var movimentos = ficha.MovimentosDeEstoque;
             Assert.Equal(2, movimentos.Count);
+            Assert.Equal(new[] { 50m, 2m }, new[] { movimentos[0].Multiplo, movimentos[0].NumeroDeVolumes });
             movimentos[1].Id = 77;
             Assert.Equal(77, nova.Id);
         }
@@ -116,6 +119,10 @@ namespace Domain.Tests
             Assert.Equal(new decimal?[] { 15, 0 }, ficha.Detalhes.Skip(1).Select(d => d.QuantidadeSaldo));
             Assert.Equal(new decimal?[] { 160, 0 }, ficha.Detalhes.Skip(1).Select(d => d.ValorSaldo));
             Assert.Equal(new decimal?[] { 10.6667m, 0 }, ficha.Detalhes.Skip(1).Select(d => d.CustoMedio));
+
+            ficha.Detalhes[0].QuantidadeSaldo = null;
+            ficha.CalculaSaldos();
+            Assert.Equal(new decimal?[] { 5, -10 }, ficha.Detalhes.Skip(1).Select(d => d.QuantidadeSaldo));
         }
 
         [Fact]

@@ -155,6 +155,7 @@ namespace Domain.Tests
             classificacao.IdConta = 3;
             classificacao.IdUnidadeDeNegocio = 1;
             classificacao.Valida(Contas);
+            Assert.Equal(new[] { 7 }, new PagamentoDeTitulosDTO { ClassificacaoJuros = classificacao }.IdsCentrosDeCustos);
         }
 
         [Fact]

@@ -27,9 +27,11 @@ namespace Domain.Tests
         {
             var custo = Custo();
             Assert.Equal(new object[] { new DateTime(2026, 2, 16), new DateTime(2026, 2, 28) }, new object[] { custo.Quinzena.DataInicial, custo.Quinzena.DataFinal });
+            var finais = CadastrosTests.LidoAoAvisar(custo, nameof(custo.Quinzena), () => custo.Quinzena.DataFinal);
             custo.Mes = 4;
             custo.NumeroDaQuinzena = 1;
             Assert.Equal(new DateTime(2026, 4, 15), custo.Quinzena.DataFinal);
+            Assert.Equal(new object[] { new DateTime(2026, 4, 30), new DateTime(2026, 4, 15) }, finais);
 
             var saida = custo.GeraQuebraTecnica(new SaldoDeEstoqueDTO { Quantidade = 1000, Valor = 3333.33m, CustoMedio = 3.3333m });
             Assert.Equal(new object[] { "SAIDA", 30m, 100m, new DateTime(2026, 4, 15), "QUEBRA TÉCNICA 1ª QUINZENA DE 04/2026", 40, 9 },
@@ -40,6 +42,11 @@ namespace Domain.Tests
             Assert.Equal(new[] { "700:8:100.00:", "500:::100.00" }, lancamento.Partidas.Select(p => $"{p.IdContaContabil}:{p.IdCentroDeCustos}:{p.ValorDebito}:{p.ValorCredito}"));
             Assert.Equal("QUEBRA TÉCNICA MILHO SILO 6 1ª QUINZENA DE 04/2026", lancamento.Historico);
             lancamento.Valida();
+
+            custo.Repositorio.ItensDeEstoque.Consulta(7).Returns(new ItemDeEstoqueBO { Nome = "Soja" });
+            var nomes = CadastrosTests.LidoAoAvisar(custo, nameof(custo.ItemDeEstoque), () => custo.ItemDeEstoque.Nome);
+            custo.IdItemDeEstoque = 7;
+            Assert.Equal("Soja", Assert.Single(nomes));
         }
 
         [Fact]

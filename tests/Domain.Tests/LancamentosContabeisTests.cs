@@ -224,6 +224,12 @@ namespace Domain.Tests
             var baixas = Fabrica.CriaBaixasDeProvisoesDeJuros(movimentacao, new[] { new ContaAPagar { Id = 5, IdEmpresa = 1 } }, new[] { provisaoDTO }, 3);
             Assert.Equal("81:3.33: 82:3.33: 83:3.34: 80::10.00", Partidas(Assert.Single(baixas)));
             Assert.Equal(77, baixas[0].IdOrigem);
+            var outraProvisao = new LancamentoContabilDTO { Origem = "ProvisaoDeJuros", IdOrigem = 6, Valor = 20 };
+            outraProvisao.Partidas.Add(new LancamentoContabilDTO.Partida { IdContaContabil = 84, ValorDebito = 20 });
+            outraProvisao.Partidas.Add(new LancamentoContabilDTO.Partida { IdContaContabil = 85, ValorCredito = 20 });
+            movimentacao.PagamentosDeTitulos[1].ValorBaixaProvisaoJuros = 4;
+            baixas = Fabrica.CriaBaixasDeProvisoesDeJuros(movimentacao, new[] { new ContaAPagar { Id = 5 }, new ContaAPagar { Id = 6 } }, new[] { provisaoDTO, outraProvisao }, 3);
+            Assert.Equal(new[] { "81:3.33: 82:3.33: 83:3.34: 80::10.00", "85:4.00: 84::4.00" }, baixas.Select(Partidas));
             Assert.Equal("Provisão contábil dos juros do título 5 não encontrada!",
                 Assert.Throws<Exception>(() => Fabrica.CriaBaixasDeProvisoesDeJuros(movimentacao, new[] { new ContaAPagar { Id = 5, Origem = "Financiamento" } }, new[] { provisaoDTO }, 3)).Message);
         }

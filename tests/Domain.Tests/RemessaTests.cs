@@ -34,7 +34,7 @@ namespace Domain.Tests
 
         static ClienteFornecedorBO Fornecedor(int id, int idBanco)
         {
-            var fornecedor = new ClienteFornecedorBO { Id = id, Nome = "Fornecedor " + id, Juridica = true, Cnpj = (98765432000190 + id).ToString(), Logradouro = "Rua " + id, Numero = "1", Complemento = "", Bairro = "Centro", Cep = "85900000", IdMunicipio = 1, Repositorio = Repositorio };
+            var fornecedor = new ClienteFornecedorBO { Id = id, Nome = "Fornecedor " + id, Juridica = true, Cnpj = (98765432000190 + id).ToString(@"00\.000\.000\/0000\-00"), Logradouro = "Rua " + id, Numero = "1", Complemento = "", Bairro = "Centro", Cep = "85900000", IdMunicipio = 1, Repositorio = Repositorio };
             fornecedor.AdicionaContaCorrente(new ClienteFornecedorBO.ContaCorrente { IdBanco = idBanco, CodigoAgencia = "4321-0", Numero = "555-1" });
             return fornecedor;
         }
@@ -75,8 +75,14 @@ namespace Domain.Tests
             Assert.Equal(new[] { 4, 14, 9999 }, new[] { remessa.Rodape.QuantidadeDeLotes, remessa.Rodape.QuantidadeDeRegistros, remessa.Rodape.CodigoDoLote });
 
             var bancoDoBrasil = Conta("001");
-            var lotesDoBB = new RemessaDePagamentosFactory().CriaRemessa(bancoDoBrasil, Autorizacao(bancoDoBrasil)).LotesDeTitulos;
-            Assert.Equal(new[] { 6 }, lotesDoBB.Select(l => l.Rodape.QuantidadeDeRegistros));
+            var remessaDoBB = new RemessaDePagamentosFactory().CriaRemessa(bancoDoBrasil, Autorizacao(bancoDoBrasil));
+            Assert.Equal(new[] { 6 }, remessaDoBB.LotesDeTitulos.Select(l => l.Rodape.QuantidadeDeRegistros));
+            var boleto = remessaDoBB.LotesDeTitulos[0].TitulosEmCobranca[0];
+            Assert.Equal("98765432000193", boleto.InscricaoDoFavorecido);
+            boleto.TipoDeInscricaoDoBeneficiarioFinal = "2";
+            boleto.InscricaoDoBeneficiarioFinal = "11222333000181";
+            var j52 = new RemessaDePagamentosSerializer().SerializaCnab240("001", remessaDoBB).Split(new[] { Environment.NewLine }, StringSplitOptions.None).First(l => l.Length > 19 && l[13] == 'J' && l.Substring(17, 2) == "52");
+            Assert.Equal("2011222333000181", j52.Substring(131, 16));
         }
 
         [Fact]
@@ -110,12 +116,12 @@ namespace Domain.Tests
         {
             int banco = int.Parse(conta.Banco.Codigo), outroBanco = banco == 1 ? 341 : 1;
             var fornecedor = Fornecedor(1201, banco);
-            var autorizacao = new AutorizacaoDePagamentoBO { ContaCorrente = conta, DataDeReferencia = new DateTime(2026, 5, 20), ValorAutorizado = 2800 };
+            var autorizacao = new AutorizacaoDePagamentoBO { ContaCorrente = conta, DataDeReferencia = new DateTime(2026, 5, 20), ValorAutorizado = 30001800 };
             autorizacao.Itens.AddRange(new[] {
                 Item(1, 100, "Depósito", fornecedor), Item(2, 150, "Depósito", fornecedor), Item(3, 200, "Depósito", Fornecedor(2, banco)), Item(4, 250, "Depósito", Fornecedor(3, outroBanco)),
                 Item(5, 300, "Boleto", Fornecedor(4, 1), conta.Banco.Codigo + "91790010104351004791020150008291070026000"),
                 Item(6, 800, "Boleto", Fornecedor(5, 1), conta.Banco.Codigo + "99755000000400003381260007827136950000633"),
-                Item(7, 1000, "Boleto", Fornecedor(6, 1), outroBanco.ToString("000") + "99755000000400003381260007827136950000633") });
+                Item(7, 30000000, "Boleto", Fornecedor(6, 1), outroBanco.ToString("000") + "99755000000400003381260007827136950000633") });
             autorizacao.Itens.ForEach(i => i.IdAutorizacao = 310);
             return autorizacao;
         }
@@ -142,6 +148,7 @@ namespace Domain.Tests
                 Assert.Equal(lote.Count().ToString("000000"), lote.Last().Substring(17, 6));
                 Assert.Equal(Enumerable.Range(1, lote.Count() - 2).Select(n => n.ToString("00000")), lote.Skip(1).Take(lote.Count() - 2).Select(l => l.Substring(8, 5)));
             });
+            Assert.Contains(lotes, lote => lote.Last().Substring(23, 18) == "000000003000000000");
             Assert.StartsWith(banco + "99999", linhas.Last());
             Assert.Equal(lotes.Count.ToString("000000") + linhas.Length.ToString("000000"), linhas.Last().Substring(17, 12));
         }
