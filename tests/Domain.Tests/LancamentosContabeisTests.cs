@@ -15,7 +15,7 @@ namespace Domain.Tests
 {
     public class LancamentosContabeisTests
     {
-        static readonly LancamentoContabil1Factory Fabrica = new LancamentoContabil1Factory();
+        static readonly LancamentoContabilFactory Fabrica = new LancamentoContabilFactory();
         static readonly DateTime Dia = new DateTime(2026, 5, 4);
 
         static string Partidas(LancamentoContabilBO lancamento)

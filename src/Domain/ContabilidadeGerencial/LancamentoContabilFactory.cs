@@ -15,7 +15,7 @@ namespace Domain.ContabilidadeGerencial
 	/// <summary>
 	/// Classe que encapsula a regra de criação de lançamentos contábeis de várias origens.
 	/// </summary>
-	public class LancamentoContabil1Factory
+	public class LancamentoContabilFactory
 	{       
         public LancamentoContabilBO Cria(LancamentoContabilDTO modelo, ContaAPagar contaAPagar)
         {
@@ -152,8 +152,7 @@ namespace Domain.ContabilidadeGerencial
 				lancamento.AdicionaPartida(partidaDebito);
 			}
 
-			decimal? res = lancamento.Partidas.Sum(p => p.ValorDebito);
-			decimal? diferenca = origem.ValorARatear - res;
+			decimal? diferenca = origem.ValorARatear - lancamento.Partidas.Sum(p => p.ValorDebito);
 
 			if (diferenca != 0)
 			{
@@ -375,19 +374,19 @@ namespace Domain.ContabilidadeGerencial
 				Origem = "Romaneio",
 				Valor = saida.Valor
 			};
-			var partidaDebito = new LancamentoContabilBO.Partida()
+			var partidaCredito = new LancamentoContabilBO.Partida()
 			{
 				IdContaContabil = grupoDeEstoque.IdContaContabil,
 				ValorCredito = saida.Valor
 			};
-			lancamento.AdicionaPartida(partidaDebito);
+			lancamento.AdicionaPartida(partidaCredito);
 
-			var partidaCredito = new LancamentoContabilBO.Partida()
+			var partidaDebito = new LancamentoContabilBO.Partida()
 			{
 				IdContaContabil = grupoDeEstoque.IdContaContabil,
 				ValorDebito = saida.Valor
 			};
-			lancamento.AdicionaPartida(partidaCredito);
+			lancamento.AdicionaPartida(partidaDebito);
 
 			return lancamento;
 		}
@@ -405,20 +404,20 @@ namespace Domain.ContabilidadeGerencial
 				Origem = "Romaneio",
 				Valor = saida.Valor
 			};
-			var partidaDebito = new LancamentoContabilBO.Partida()
+			var partidaCredito = new LancamentoContabilBO.Partida()
 			{
 				IdContaContabil = grupoDeEstoque.IdContaContabil,
 				ValorCredito = saida.Valor
 			};
-			lancamento.AdicionaPartida(partidaDebito);
+			lancamento.AdicionaPartida(partidaCredito);
 
-			var partidaCredito = new LancamentoContabilBO.Partida()
+			var partidaDebito = new LancamentoContabilBO.Partida()
 			{
 				IdUnidadeDeNegocios = localDeArmazenagem.IdUnidadeDeNegocio,
 				IdContaContabil = cultura.IdContaCmv.Value,
 				ValorDebito = saida.Valor
 			};
-			lancamento.AdicionaPartida(partidaCredito);
+			lancamento.AdicionaPartida(partidaDebito);
 
 			return lancamento;
 		}
@@ -828,14 +827,14 @@ namespace Domain.ContabilidadeGerencial
 
                 if (requisicao.IdCentroDeCusto != null)
                 {
-                    LancamentoContabilBO.Partida partidaDebito = new LancamentoContabilBO.Partida
+                    LancamentoContabilBO.Partida partidaCredito = new LancamentoContabilBO.Partida
                     {
                         IdContaContabil = movimento.IdContaDebito,
                         IdCentroDeCustos = requisicao.IdCentroDeCusto,
                         IdUnidadeDeNegocios = requisicao.IdUnidadeDeNegocio,
                         ValorCredito = m.Valor
                     };
-                    lancamento.AdicionaPartida(partidaDebito);
+                    lancamento.AdicionaPartida(partidaCredito);
                 }
                 else
                 {
@@ -850,7 +849,7 @@ namespace Domain.ContabilidadeGerencial
                     {
                         decimal porcentagem = lavoura.Area / areaTotal;
 
-                        LancamentoContabilBO.Partida partidaDebito = new LancamentoContabilBO.Partida
+                        LancamentoContabilBO.Partida partidaCredito = new LancamentoContabilBO.Partida
                         {
                             IdContaContabil = movimento.IdContaDebito,
                             IdCentroDeCustos = lavoura.IdCentroDeCusto,
@@ -858,33 +857,33 @@ namespace Domain.ContabilidadeGerencial
                             Quantidade = decimal.Round(m.Quantidade * porcentagem, 2),
                             ValorCredito = decimal.Round(m.Valor * porcentagem, 2)
                         };
-                        lancamento.AdicionaPartida(partidaDebito);
+                        lancamento.AdicionaPartida(partidaCredito);
                     }
 
                     lancamento.AjustaCreditos(lancamento.Partidas.ToList(), lancamento.Valor.Value);
                 }
 
-                LancamentoContabilBO.Partida partidaCredito = new LancamentoContabilBO.Partida()
+                LancamentoContabilBO.Partida partidaDebito = new LancamentoContabilBO.Partida()
 				{
 					IdContaContabil = g.IdContaContabil,
 					ValorDebito = m.Valor
 				};
-				lancamento.AdicionaPartida(partidaCredito);
+				lancamento.AdicionaPartida(partidaDebito);
 			}
 
 			return lancamentos;
 		}
 		public List<LancamentoContabilBO> Cria(FichaDeAplicacaoDeInsumosDTO ficha)
 		{
-			Dictionary<int, LancamentoContabilBO> l = new Dictionary<int, LancamentoContabilBO>();
+			Dictionary<int, LancamentoContabilBO> lancamentosPorEmpresa = new Dictionary<int, LancamentoContabilBO>();
 
 			foreach (var aplicacao in ficha.Aplicacoes)
 			{
 				LancamentoContabilBO lancamento;
 
-				if (l.ContainsKey(aplicacao.IdEmpresa))
+				if (lancamentosPorEmpresa.ContainsKey(aplicacao.IdEmpresa))
 				{
-					lancamento = l[aplicacao.IdEmpresa];
+					lancamento = lancamentosPorEmpresa[aplicacao.IdEmpresa];
 				}
 				else
 				{
@@ -900,7 +899,7 @@ namespace Domain.ContabilidadeGerencial
 
                         Valor = 0
                     };
-					l.Add(aplicacao.IdEmpresa, lancamento);
+					lancamentosPorEmpresa.Add(aplicacao.IdEmpresa, lancamento);
 				}
 
 				LancamentoContabilBO.Partida partidaCredito = lancamento.Partidas.FirstOrDefault(p => p.IdContaContabil == aplicacao.IdContaContabilEstoque && p.ValorCredito != null);
@@ -934,7 +933,7 @@ namespace Domain.ContabilidadeGerencial
 				lancamento.AdicionaPartida(partidaDebito);
 			}
 
-			return l.Values.ToList();
+			return lancamentosPorEmpresa.Values.ToList();
 		}
 
 		public List<LancamentoContabilBO> CriaBaixasDeProvisoesDeJuros(MovimentacaoFinanceiraBO movimentacaoFinanceira, IEnumerable<ContaAPagar> titulosPagos, IEnumerable<LancamentoContabilDTO> provisoes, int idAnoAgricola)
