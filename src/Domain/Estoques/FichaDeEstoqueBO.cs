@@ -552,7 +552,7 @@ namespace Domain.Estoques
         {
             get
             {
-                var list = new List<MovimentoDeEstoqueBO>();
+                var movimentos = new List<MovimentoDeEstoqueBO>();
 
                 foreach (var i in this.Itens)
                 {
@@ -586,10 +586,10 @@ namespace Domain.Estoques
 
                     m.PropertyChanged += i.MovimentoChanged;
 
-                    list.Add(m);
+                    movimentos.Add(m);
                 }
 
-                return list;
+                return movimentos;
             }
         }
 

@@ -437,17 +437,17 @@ namespace Domain.Estoques
 
             try
             {
-                var itensAlterados = fichaDeOrigem.Recalcula();
-                if (itensAlterados.Any())
+                var eventosDoRecalculo = fichaDeOrigem.Recalcula();
+                if (eventosDoRecalculo.Any())
                 {
-                    eventos.AddRange(itensAlterados);
+                    eventos.AddRange(eventosDoRecalculo);
                 }
 
                 itemDeDestino.ValorMovimento = itemDeOrigem.ValorMovimento;
-                itensAlterados = fichaDeDestino.Recalcula();
-                if (itensAlterados.Any())
+                eventosDoRecalculo = fichaDeDestino.Recalcula();
+                if (eventosDoRecalculo.Any())
                 {
-                    eventos.AddRange(itensAlterados);
+                    eventos.AddRange(eventosDoRecalculo);
                 }
             }
             catch (Exception e)

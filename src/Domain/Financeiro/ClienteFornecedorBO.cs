@@ -659,9 +659,9 @@ namespace Domain.Financeiro
             this.RemoveCategorias(this.Categorias.ToList());
             foreach (var idCat in cliforDTO.IdsCategorias)
             {
-                var disClifor = categoriasIndex.ContainsKey(idCat) ? categoriasIndex[idCat] : new Categoria();
-                this.AdicionaCategoria(disClifor);
-                disClifor.IdCategoria = idCat;
+                var categoria = categoriasIndex.ContainsKey(idCat) ? categoriasIndex[idCat] : new Categoria();
+                this.AdicionaCategoria(categoria);
+                categoria.IdCategoria = idCat;
             }
 
             //contasCorrentes
@@ -669,16 +669,16 @@ namespace Domain.Financeiro
             this.RemoveContasCorrentes(this.ContasCorrentes.ToList());
             foreach (var conta in cliforDTO.ContasCorrentes)
             {
-                var disContaCorrente = contasIndex.ContainsKey(conta.Id) ? contasIndex[conta.Id] : new ContaCorrente();
-                this.AdicionaContaCorrente(disContaCorrente);
-                disContaCorrente.CodigoAgencia = conta.CodigoDaAgencia;
-                disContaCorrente.IdBanco = conta.IdBanco;
-                disContaCorrente.NomeDoFavorecido = conta.NomeDoFavorecido;
-                disContaCorrente.Numero = conta.NumeroDaConta;
-                disContaCorrente.Operacao = conta.Operacao;
-                disContaCorrente.TimeStamp = conta.TimeStamp;
-                disContaCorrente.TipoDeConta = conta.TipoDeConta;
-                disContaCorrente.Variacao = conta.Variacao;
+                var contaCorrente = contasIndex.ContainsKey(conta.Id) ? contasIndex[conta.Id] : new ContaCorrente();
+                this.AdicionaContaCorrente(contaCorrente);
+                contaCorrente.CodigoAgencia = conta.CodigoDaAgencia;
+                contaCorrente.IdBanco = conta.IdBanco;
+                contaCorrente.NomeDoFavorecido = conta.NomeDoFavorecido;
+                contaCorrente.Numero = conta.NumeroDaConta;
+                contaCorrente.Operacao = conta.Operacao;
+                contaCorrente.TimeStamp = conta.TimeStamp;
+                contaCorrente.TipoDeConta = conta.TipoDeConta;
+                contaCorrente.Variacao = conta.Variacao;
             }
             
         }

@@ -81,12 +81,12 @@ namespace Domain.Financeiro {
                                dto.LotesDeDepositos.Sum(l => l.Rodape.ValorDosPagamentos);
 
             if (totalRemessa != autorizacao.ValorAutorizado) {
-                var bos = new System.Text.StringBuilder();
-                bos.AppendLine("O valor da remessa não confere com o valor autorizado!");
-                bos.AppendLine();
-                bos.AppendLine(String.Format("Valor da remessa: R$ {0:#,##0.00}", totalRemessa));
-                bos.AppendLine(String.Format("Valor autorizado: R$ {0:#,##0.00}", autorizacao.ValorAutorizado));
-                throw new Exception(bos.ToString());
+                var mensagem = new System.Text.StringBuilder();
+                mensagem.AppendLine("O valor da remessa não confere com o valor autorizado!");
+                mensagem.AppendLine();
+                mensagem.AppendLine(String.Format("Valor da remessa: R$ {0:#,##0.00}", totalRemessa));
+                mensagem.AppendLine(String.Format("Valor autorizado: R$ {0:#,##0.00}", autorizacao.ValorAutorizado));
+                throw new Exception(mensagem.ToString());
             }
 
             return dto;

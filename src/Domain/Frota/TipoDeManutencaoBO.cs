@@ -11,14 +11,12 @@ namespace Domain.Frota {
             }
 
             set {
-                TipoDeManutencaoBO self = this;
-
                 if (string.Equals(this._Descricao, value, StringComparison.Ordinal)) {
                     return;
                 }
 
                 this._Descricao = value;
-                self.OnPropertyChanged(nameof(Descricao));
+                this.OnPropertyChanged(nameof(Descricao));
             }
         }
 
@@ -29,13 +27,12 @@ namespace Domain.Frota {
             }
 
             set {
-                TipoDeManutencaoBO self = this;
-                if ((this._IsAtivo == value)) {
+                if (this._IsAtivo == value) {
                     return;
                 }
 
                 this._IsAtivo = value;
-                self.OnPropertyChanged(nameof(IsAtivo));
+                this.OnPropertyChanged(nameof(IsAtivo));
             }
         }
 
@@ -46,14 +43,12 @@ namespace Domain.Frota {
             }
 
             set {
-                TipoDeManutencaoBO self = this;
-
                 if (string.Equals(this._Observacoes, value, StringComparison.Ordinal)) {
                     return;
                 }
 
                 this._Observacoes = value;
-                self.OnPropertyChanged(nameof(Observacoes));
+                this.OnPropertyChanged(nameof(Observacoes));
             }
         }
 

@@ -560,11 +560,8 @@ namespace Domain.dto
                 {
                     if (Movimento == null)
                         return false;
-                    var ret =
-                        Movimento.Origem == "RequisicaoDeMateriais" &&
+                    return Movimento.Origem == "RequisicaoDeMateriais" &&
                         Movimento.Natureza == "ENTRADA";
-
-                    return ret;
                 }
             }
 

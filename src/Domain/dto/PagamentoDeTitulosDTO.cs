@@ -337,7 +337,7 @@ namespace Domain.dto
                     retorno.Add(ClassificacaoVariacaoCambial.IdCentroDeCusto.Value);
 
                 if (retorno.Any())
-                    retorno = retorno.Select(c => c).Distinct().ToList();
+                    retorno = retorno.Distinct().ToList();
 
                 return retorno;
             }

@@ -845,8 +845,8 @@ namespace Domain.dto
           throw new Exception("A conta informada para " + Referencia + " não consta no cadastro!");
         }
 
-        var grauTotaizadorado = contasContabeis.Select(c => c.Grau).Max();
-        if (contaDaClassificacao.Grau < grauTotaizadorado)
+        var grauAnalitico = contasContabeis.Select(c => c.Grau).Max();
+        if (contaDaClassificacao.Grau < grauAnalitico)
         {
           throw new Exception("A conta informada para " + Referencia + " não é analítica!");
         }

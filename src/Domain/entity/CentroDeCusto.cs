@@ -66,11 +66,6 @@ namespace Domain.entity
                 if (int.Equals(idUnidade, value))
                     return;
 
-                int? local = idUnidade, val = value;
-
-                if (local.GetValueOrDefault() == val.GetValueOrDefault() && local.HasValue == val.HasValue)
-                    return;
-
                 idUnidade = value;
                 Notify(nameof(IdUnidade));
                 unidade = null;

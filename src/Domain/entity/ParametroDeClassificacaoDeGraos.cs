@@ -56,7 +56,7 @@ namespace Domain.entity
             get => tolerancia;
             set
             {
-                if ((decimal.Equals(tolerancia, value)))
+                if (decimal.Equals(tolerancia, value))
                     return;
                 tolerancia = value;
                 Notify(nameof(this.Tolerancia));
@@ -69,7 +69,7 @@ namespace Domain.entity
             get => desconto;
             set
             {
-                if ((decimal.Equals(desconto, value)))
+                if (decimal.Equals(desconto, value))
                     return;
                 desconto = value;
                 Notify(nameof(this.Desconto));
