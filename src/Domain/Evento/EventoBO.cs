@@ -8,13 +8,12 @@ namespace Domain.Evento {
             }
 
             set {
-                EventoBO self = this;
-                if ((this._Id == value)) {
+                if (this._Id == value) {
                     return;
                 }
 
                 this._Id = value;
-                self.OnPropertyChanged(nameof(Id));
+                this.OnPropertyChanged(nameof(Id));
             }
         }
 
@@ -25,13 +24,12 @@ namespace Domain.Evento {
             }
 
             set {
-                EventoBO self = this;
                 if (object.Equals(this._TimeStamp, value)) {
                     return;
                 }
 
                 this._TimeStamp = value;
-                self.OnPropertyChanged(nameof(TimeStamp));
+                this.OnPropertyChanged(nameof(TimeStamp));
             }
         }
 
@@ -42,13 +40,12 @@ namespace Domain.Evento {
             }
 
             set {
-                EventoBO self = this;
-                if ((this._DataEHoraDaCriacao == value)) {
+                if (this._DataEHoraDaCriacao == value) {
                     return;
                 }
 
                 this._DataEHoraDaCriacao = value;
-                self.OnPropertyChanged(nameof(DataEHoraDaCriacao));
+                this.OnPropertyChanged(nameof(DataEHoraDaCriacao));
             }
         }
 
@@ -59,13 +56,12 @@ namespace Domain.Evento {
             }
 
             set {
-                EventoBO self = this;
-                if ((this._IdUsuario == value)) {
+                if (this._IdUsuario == value) {
                     return;
                 }
 
                 this._IdUsuario = value;
-                self.OnPropertyChanged(nameof(IdUsuario));
+                this.OnPropertyChanged(nameof(IdUsuario));
             }
         }
 
@@ -76,13 +72,12 @@ namespace Domain.Evento {
             }
 
             set {
-                EventoBO self = this;
                 if (string.Equals(this._Origem, value, StringComparison.Ordinal)) {
                     return;
                 }
 
                 this._Origem = value;
-                self.OnPropertyChanged(nameof(Origem));
+                this.OnPropertyChanged(nameof(Origem));
             }
         }
 
@@ -93,13 +88,12 @@ namespace Domain.Evento {
             }
 
             set {
-                EventoBO self = this;
-                if ((this._IdOrigem == value)) {
+                if (this._IdOrigem == value) {
                     return;
                 }
 
                 this._IdOrigem = value;
-                self.OnPropertyChanged(nameof(IdOrigem));
+                this.OnPropertyChanged(nameof(IdOrigem));
             }
         }
 
@@ -110,13 +104,12 @@ namespace Domain.Evento {
             }
 
             set {
-                EventoBO self = this;
                 if (string.Equals(this._Classe, value, StringComparison.Ordinal)) {
                     return;
                 }
 
                 this._Classe = value;
-                self.OnPropertyChanged(nameof(Classe));
+                this.OnPropertyChanged(nameof(Classe));
             }
         }
 
@@ -127,13 +120,12 @@ namespace Domain.Evento {
             }
 
             set {
-                EventoBO self = this;
                 if (string.Equals(this._Dados, value, StringComparison.Ordinal)) {
                     return;
                 }
 
                 this._Dados = value;
-                self.OnPropertyChanged(nameof(Dados));
+                this.OnPropertyChanged(nameof(Dados));
             }
         }
 
@@ -144,13 +136,12 @@ namespace Domain.Evento {
             }
 
             set {
-                EventoBO self = this;
-                if ((this._DataEHoraDoProcessamento == value)) {
+                if (this._DataEHoraDoProcessamento == value) {
                     return;
                 }
 
                 this._DataEHoraDoProcessamento = value;
-                self.OnPropertyChanged(nameof(DataEHoraDoProcessamento));
+                this.OnPropertyChanged(nameof(DataEHoraDoProcessamento));
             }
         }
     }

@@ -145,7 +145,7 @@ namespace Domain.Financeiro {
                         Segmento = "A",
                         TipoDeMovimento = 0,
                         CodigoDaInstrucao = 0,
-                        CodigoDaCamaraCentralizadora = formaDePagamento == 1 ? 0 : 18,
+                        CodigoDaCamaraCentralizadora = formaDePagamento == FormaDePagamentoItauVO.CreditoEmContaCorrenteProprioBanco.Codigo ? 0 : 18,
                         CodigoDoBancoFavorecido = cc.Banco.Codigo.ToInt(),
                         CodigoDaAgenciaFavorecida = cc.CodigoAgenciaSemDigitoVerificador,
                         DigitoVerificadorDaAgenciaFavorecida = cc.DigitoVerificadorDaAgencia,

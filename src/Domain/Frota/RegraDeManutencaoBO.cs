@@ -11,13 +11,12 @@ namespace Domain.Frota {
             }
 
             set {
-                RegraDeManutencaoBO self = this;
-                if ((this._IdItemDeImobilizado == value)) {
+                if (this._IdItemDeImobilizado == value) {
                     return;
                 }
 
                 this._IdItemDeImobilizado = value;
-                self.OnPropertyChanged(nameof(IdItemDeImobilizado));
+                this.OnPropertyChanged(nameof(IdItemDeImobilizado));
             }
         }
 
@@ -28,13 +27,12 @@ namespace Domain.Frota {
             }
 
             set {
-                RegraDeManutencaoBO self = this;
-                if ((this._IdTipoDeManutencao == value)) {
+                if (this._IdTipoDeManutencao == value) {
                     return;
                 }
 
                 this._IdTipoDeManutencao = value;
-                self.OnPropertyChanged(nameof(IdTipoDeManutencao));
+                this.OnPropertyChanged(nameof(IdTipoDeManutencao));
             }
         }
 
@@ -45,14 +43,12 @@ namespace Domain.Frota {
             }
 
             set {
-                RegraDeManutencaoBO self = this;
-
                 if (string.Equals(this._TipoDeCiclo, value, StringComparison.Ordinal)) {
                     return;
                 }
 
                 this._TipoDeCiclo = value;
-                self.OnPropertyChanged(nameof(TipoDeCiclo));
+                this.OnPropertyChanged(nameof(TipoDeCiclo));
             }
         }
 
@@ -63,13 +59,12 @@ namespace Domain.Frota {
             }
 
             set {
-                RegraDeManutencaoBO self = this;
-                if ((this._Ciclo == value)) {
+                if (this._Ciclo == value) {
                     return;
                 }
 
                 this._Ciclo = value;
-                self.OnPropertyChanged(nameof(Ciclo));
+                this.OnPropertyChanged(nameof(Ciclo));
             }
         }
 
@@ -80,13 +75,12 @@ namespace Domain.Frota {
             }
 
             set {
-                RegraDeManutencaoBO self = this;
-                if ((this._HorasPrimeiraOcorrencia == value)) {
+                if (this._HorasPrimeiraOcorrencia == value) {
                     return;
                 }
 
                 this._HorasPrimeiraOcorrencia = value;
-                self.OnPropertyChanged(nameof(HorasPrimeiraOcorrencia));
+                this.OnPropertyChanged(nameof(HorasPrimeiraOcorrencia));
             }
         }
 
@@ -97,13 +91,12 @@ namespace Domain.Frota {
             }
 
             set {
-                RegraDeManutencaoBO self = this;
-                if ((this._KmPrimeiraOcorrencia == value)) {
+                if (this._KmPrimeiraOcorrencia == value) {
                     return;
                 }
 
                 this._KmPrimeiraOcorrencia = value;
-                self.OnPropertyChanged(nameof(KmPrimeiraOcorrencia));
+                this.OnPropertyChanged(nameof(KmPrimeiraOcorrencia));
             }
         }
 
@@ -114,13 +107,12 @@ namespace Domain.Frota {
             }
 
             set {
-                RegraDeManutencaoBO self = this;
-                if ((this._DataPrimeiraOcorrencia == value)) {
+                if (this._DataPrimeiraOcorrencia == value) {
                     return;
                 }
 
                 this._DataPrimeiraOcorrencia = value;
-                self.OnPropertyChanged(nameof(DataPrimeiraOcorrencia));
+                this.OnPropertyChanged(nameof(DataPrimeiraOcorrencia));
             }
         }
 
@@ -131,13 +123,12 @@ namespace Domain.Frota {
             }
 
             set {
-                RegraDeManutencaoBO self = this;
-                if ((this._IsAtiva == value)) {
+                if (this._IsAtiva == value) {
                     return;
                 }
 
                 this._IsAtiva = value;
-                self.OnPropertyChanged(nameof(IsAtiva));
+                this.OnPropertyChanged(nameof(IsAtiva));
             }
         }
 
@@ -148,14 +139,12 @@ namespace Domain.Frota {
             }
 
             set {
-                RegraDeManutencaoBO self = this;
-
                 if (string.Equals(this._Observacoes, value, StringComparison.Ordinal)) {
                     return;
                 }
 
                 this._Observacoes = value;
-                self.OnPropertyChanged(nameof(Observacoes));
+                this.OnPropertyChanged(nameof(Observacoes));
             }
         }
 
